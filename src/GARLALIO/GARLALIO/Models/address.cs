@@ -1,0 +1,8 @@
+namespace GARLALIO.Models
+{
+    public class address
+    {
+        public string username { get; set; }
+        public string password { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace GARLALIO
+{
+    class webApi
+    {
+        public webApi()
+        {
+        }
+
+        public static string Address = "http://learning-api.example";
+    }
+
+}

@@ -1,0 +1,12 @@
+namespace GARLALIO.Models
+{
+    public class ListViewVisible : ViewModelBase
+    {
+        public bool IsListViewVisible
+        {
+            get => isListViewVisible;
+            set => this.SetProperty(ref this.isListViewVisible, value);
+        }
+        private bool isListViewVisible;
+    }
+}

@@ -1,0 +1,126 @@
+using GARLALIO.Models;
+using GARLALIO.手機內存;
+using GARLALIO.預存models;
+using GARLALIO.Views.作品集頁;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace GARLALIO.Views.首頁
+{
+    public partial class notification : ContentPage
+    {
+        public List<Notification> notice { get; set; }
+
+        public notification(List<Notification> Notice)
+        {
+            InitializeComponent();
+            notice = Notice;
+        }
+
+        private async void CloseNotification_Clicked(object sender, EventArgs e)
+        {
+            Image image = (Image)sender;
+            image.IsEnabled = false;
+
+            await Navigation.PopAsync();
+
+            image.IsEnabled = true;
+        }
+
+        protected override void OnAppearing()
+        {
+            notice.ForEach(p =>
+            {
+                if (p.id > int.Parse(NoticeServer.Current))
+                {
+                    p.isnew = true;
+                }
+                else
+                {
+                    p.isnew = false;
+                }
+            });
+            notice.ForEach(p => (p.content, p.contentTitle, p.classid) = ki(p.id, p.sender, p.projectid, p.showcaseid));
+            listview.ItemsSource = notice;
+
+            if (notice.Count() != 0)
+            {
+                NoticeServer.Init(notice.FirstOrDefault().id.ToString());
+            }
+        }
+
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (propertyName == "Width")
+            {
+                double num = Width;
+            }
+            if (propertyName == "Height")
+            {
+                double num = Height;
+            }
+        }
+
+        private async void ViewCell_Tapped(object sender, EventArgs e)
+        {
+            listview.IsEnabled = false;
+            ViewCell viewCell = (ViewCell)sender;
+            string[] Values = viewCell.ClassId.Split(new char[] { '|' });
+            try
+            {
+                using (var httpClient = new System.Net.Http.HttpClient())
+                {
+                    using (var response = await httpClient.GetAsync($"{webApi.Address}/api/WorkPage?projectID={int.Parse(Values[0])}").ConfigureAwait(false))
+                    {
+                        response.EnsureSuccessStatusCode();
+                        var apiResponse = await response.Content.ReadAsStringAsync();
+                        var context = JsonConvert.DeserializeObject<IEnumerable<showcase>>(apiResponse);
+                        var contextlist = context.ToList();
+                        var Bechoose = contextlist.SingleOrDefault(p => p.showcaseid == int.Parse(Values[1]));
+                        if (Bechoose != null)
+                        {
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                Navigation.PushAsync(new ShowcaseContent(Bechoose));
+                                listview.IsEnabled = true;
+                            });
+
+                        }
+                    }
+                }
+            }
+            catch (System.Net.Http.HttpRequestException)
+            {
+                return;
+            }
+            catch (System.Threading.Tasks.TaskCanceledException)
+            {
+                return;
+            }
+            catch (System.Exception)
+            {
+                return;
+            }
+        }
+
+        internal static (string content, string contentTitle, string classid) ki(int type, string sender, int projectid, int showcaseid)
+        {
+            if (type == 1)
+            {
+                return ("In your course, there is a new artifact uploads by the team," + sender + ".", "New Artifact", projectid.ToString() + "|" + showcaseid.ToString());
+            }
+            else if (type == 2)
+            {
+                return ("In your course, " + sender + " replies to your team's artifact.", "New Comment", projectid.ToString() + "|" + showcaseid.ToString());
+            }
+            else
+            {
+                return (sender + " replies to your comment.", "New Response", projectid.ToString() + "|" + showcaseid.ToString());
+            }
+        }
+    }
+}
