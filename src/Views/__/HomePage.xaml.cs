@@ -186,7 +186,7 @@ namespace GARLALIO.Views.首頁
                 #endregion
 
 
-                await Navigation.PushAsync(new GARLALIO.Views.個人頁面.notification(notice));
+                await Navigation.PushAsync(new GARLALIO.Views.首頁.notification(notice));
 
 
             }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using GARLALIO.手機內存;
 using Plugin.InputKit.Shared.Controls;
 using GARLALIO.計時器;
-using GARLALIO.計時;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Net.Http;

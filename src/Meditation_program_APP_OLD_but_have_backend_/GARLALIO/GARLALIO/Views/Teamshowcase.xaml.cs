@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static GARLALIO.utility;
 
 namespace GARLALIO.Views
 {

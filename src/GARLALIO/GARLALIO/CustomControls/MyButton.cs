@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace GARLALIO.CustomControls
+{
+    public class MyButton : Button
+    {
+    }
+}

@@ -1,0 +1,109 @@
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Backend;
+using Xamarin.Forms.Platform.TextMode;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GARLALIO.Tests
+{
+    /// <summary>
+    /// A fresh start of the app, as on a phone: its own API stand-in (state from the seed), no
+    /// remembered account unless asked, then the user's taps and typing on the text-mode screen.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        public BackendServer Server { get; }
+        public Screen Screen { get; }
+        public Academy State => Server.State;
+
+        static Phone()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "garlalio-tests-" + Environment.ProcessId);
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+        }
+
+        Phone(BackendServer server, Screen screen)
+        {
+            Server = server;
+            Screen = screen;
+        }
+
+        /// <summary>Starts the app; with <paramref name="remembered"/> as the account kept from an earlier login.</summary>
+        public static Phone Start(string remembered = null)
+        {
+            var server = BackendServer.Start();
+            Environment.SetEnvironmentVariable("GARLALIO_API", server.Address);
+            NewProcess();
+            if (remembered != null)
+            {
+                Xamarin.Essentials.Preferences.Set("Account", remembered);
+                Xamarin.Essentials.Preferences.Set("noticeid", "0");
+            }
+            return new Phone(server, Screen.Start(() => new App()));
+        }
+
+        /// <summary>Starts the app and logs in through the login page.</summary>
+        public static Phone LoggedIn(string username = "amy_chen", string password = "amy2024")
+        {
+            var phone = Start();
+            phone.Login(username, password);
+            Assert.Contains("tabs: Home*", phone.Text);
+            return phone;
+        }
+
+        /// <summary>What a new process of the app would see: the static caches empty, the preferences file as it is.</summary>
+        public static void NewProcess()
+        {
+            var app = typeof(App).Assembly;
+            foreach (var (type, field) in new[] { ("GARLALIO.Views.登入頁.AccountService", "current"), ("GARLALIO.Views.登入頁.FullnameService", "fullname"), ("GARLALIO.手機內存.NoticeServer", "current") })
+                app.GetType(type).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        public string Text => Screen.Text;
+
+        public string Do(string command) => Screen.Do(command);
+
+        /// <summary>Taps the first numbered line holding <paramref name="text"/>.</summary>
+        public string Tap(string text, int skip = 0) => Do("tap " + Number(text, skip));
+
+        public string Type(string placeholder, string value) => Do($"type {Number("<" + placeholder + ":", 0)} {value}");
+
+        public string Answer(string button) => Do("answer " + button);
+
+        public string Login(string username, string password)
+        {
+            Type("USERNAME", username);
+            Type("PASSWORD", password);
+            return Tap("GO!");
+        }
+
+        public int Number(string text, int skip = 0)
+        {
+            var screen = Text;
+            var lines = screen.Split('\n').Select(l => Regex.Match(l, @"^\[(\d+)\] (.*)")).Where(m => m.Success && m.Groups[2].Value.Contains(text)).ToList();
+            Assert.True(lines.Count > skip, $"no tappable line with \"{text}\" on\n{screen}");
+            return int.Parse(lines[skip].Groups[1].Value);
+        }
+
+        public T OnMain<T>(Func<T> f) => Screen.OnMain(f);
+
+        /// <summary>Waits for what the app sends in the background (not tracked by the screen) to reach the server.</summary>
+        public static void Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        public void Dispose()
+        {
+            var errors = Screen.Errors.ToList();
+            Screen.Dispose();
+            Server.Dispose();
+            Assert.Empty(errors);
+        }
+    }
+}
