@@ -37,6 +37,7 @@ namespace GARLALIO.Tests
             var server = BackendServer.Start();
             Environment.SetEnvironmentVariable("GARLALIO_API", server.Address);
             NewProcess();
+            Xamarin.Essentials.Preferences.Clear();
             if (remembered != null)
             {
                 Xamarin.Essentials.Preferences.Set("Account", remembered);

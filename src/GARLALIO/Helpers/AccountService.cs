@@ -42,6 +42,7 @@ namespace GARLALIO.Views.登入頁
         public void loginout()
         {
             Preferences.Clear();
+            current = null;
         }
 
         

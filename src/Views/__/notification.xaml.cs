@@ -43,7 +43,7 @@ namespace GARLALIO.Views.首頁
                     p.isnew = false;
                 }
             });
-            notice.ForEach(p => (p.content, p.contentTitle, p.classid) = ki(p.id, p.sender, p.projectid, p.showcaseid));
+            notice.ForEach(p => (p.content, p.contentTitle, p.classid) = ki(p.type, p.sender, p.projectid, p.showcaseid));
             listview.ItemsSource = notice;
 
             if (notice.Count() != 0)

@@ -49,7 +49,7 @@ namespace GARLALIO.Models
             questions = data.Select((p, i) => new QuestionModel
             {
                 Id = i + 1,
-                Title = p.rubricTitle,
+                Title = p.rubricOptionContent,
                 Topic = p.rubricTopic,
                 Answers = new[] { p.rubricOption1, p.rubricOption2, p.rubricOption3, p.rubricOption4, p.rubricOption5, p.rubricOption6, p.rubricOption7 }
                     .Select((o, j) => new AnswerModel { Id = (j + 1).ToString(), Context = o })

@@ -119,7 +119,7 @@ namespace GARLALIO.Models
                     var rank = Data.SingleOrDefault(p => p.username == username);
                     if (rank != null)
                     {
-                        Id = (Data.IndexOf(rank)).ToString();
+                        Id = (Data.IndexOf(rank) + 1).ToString();
                     }
                     else
                     {
@@ -212,7 +212,7 @@ namespace GARLALIO.Models
             var rank = Data.SingleOrDefault(p => p.username == username);
             if (rank != null)
             {
-                Id = (Data.IndexOf(rank)).ToString();
+                Id = (Data.IndexOf(rank) + 1).ToString();
             }
             else
             {
@@ -247,7 +247,7 @@ namespace GARLALIO.Models
                     var rank = Data.SingleOrDefault(p => p.username == username);
                     if (rank != null)
                     {
-                        Id = (Data.IndexOf(rank)).ToString();
+                        Id = (Data.IndexOf(rank) + 1).ToString();
                     }
                     else
                     {
