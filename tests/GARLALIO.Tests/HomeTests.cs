@@ -44,7 +44,7 @@ namespace GARLALIO.Tests
         {
             using (var phone = Phone.LoggedIn())
             {
-                var expected = new[] { "Introduce your Energy Hero Team", "", "", "Team Introduction" };
+                var expected = new[] { "Introduce your Energy Hero Team", "Team Introductions", "Ice-breaking", "Team Introduction" };
                 for (int course = 1; course <= 4; course++)
                 {
                     var detail = phone.Tap("(Enter)", course - 1);
