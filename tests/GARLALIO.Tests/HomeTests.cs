@@ -120,6 +120,24 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
+        public void J16_AfterLogout_AnotherMemberLogsInUnderTheirOwnName()
+        {
+            using (var phone = Phone.LoggedIn())
+            {
+                phone.Do("menu");
+                phone.Tap("Logout");
+                phone.Login("carla_gomez", "carla2024");
+                Assert.Contains("carla_gomez", phone.Do("menu"));
+                phone.Do("back");
+                phone.Do("go Showcase");
+                phone.Tap("| Clean River Poster |");
+                phone.Type("Add Comment", "Hello");
+                phone.Tap("icon:F48A");
+                Assert.Equal("Carla Gomez", phone.State.Notices.Last().sender);
+            }
+        }
+
+        [Fact]
         public void J17_StayTime_IsSentEvery35sWhileLoggedIn_AndStopsAfterLogout()
         {
             using (var phone = Phone.LoggedIn())

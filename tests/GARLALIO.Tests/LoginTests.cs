@@ -60,6 +60,19 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
+        public void J2_WithTheApiUnreachable_TheLoginPageStaysUsable()
+        {
+            using (var phone = Phone.Start(api: "http://127.0.0.1:9"))
+            {
+                var screen = phone.Login("amy_chen", "amy2024");
+                Assert.StartsWith("== LoginPage ==", screen);
+                Assert.DoesNotContain("loading:", screen);
+                Assert.Matches(@"\[\d+\] img:icon:F135 White \| GO!", screen);
+                Assert.Null(Preferences.Get("Account", null));
+            }
+        }
+
+        [Fact]
         public void J3_ForgetPasswordOrSignUp_OpensTheAcademyPageOnlyOnYes()
         {
             using (var phone = Phone.Start())

@@ -31,11 +31,11 @@ namespace GARLALIO.Tests
             Screen = screen;
         }
 
-        /// <summary>Starts the app; with <paramref name="remembered"/> as the account kept from an earlier login.</summary>
-        public static Phone Start(string remembered = null)
+        /// <summary>Starts the app; with <paramref name="remembered"/> as the account kept from an earlier login, and pointed at <paramref name="api"/> instead of its API stand-in if given.</summary>
+        public static Phone Start(string remembered = null, string api = null)
         {
             var server = BackendServer.Start();
-            Environment.SetEnvironmentVariable("GARLALIO_API", server.Address);
+            Environment.SetEnvironmentVariable("GARLALIO_API", api ?? server.Address);
             NewProcess();
             Xamarin.Essentials.Preferences.Clear();
             if (remembered != null)

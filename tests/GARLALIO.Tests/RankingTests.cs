@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -65,7 +66,8 @@ namespace GARLALIO.Tests
                 var logins = phone.State.LoginCount("carla_gomez");
                 Assert.Contains($"[8] 2 | Carla Gomez | {logins} | ", time);
                 Assert.Contains($"] 2 | Carla Gomez | {logins} | ", time.Substring(time.IndexOf("[9]")));
-                Assert.Matches(@"chart: (\w+\.?=\d+, )*Dec\.=\d+", Line(time, "chart: "));
+                var month = new[] { "Jan.", "Feb.", "Mar.", "Apr.", "May", "Jun.", "Jul.", "Aug.", "Sep.", "Oct", "Nov.", "Dec." }[DateTime.Today.Month - 1];
+                Assert.Matches($@"^chart: (\S+=\d+, )*{Regex.Escape(month)}={phone.State.Logins.Count(l => l.username == "carla_gomez" && l.type == 1 && l.at.Month == DateTime.Today.Month && l.at.Year == DateTime.Today.Year)}$", Line(time, "chart: "));
                 var totals = time.Split('\n').Where(l => l.StartsWith("[") && l.Contains(" | img:icon:F1D9 Black")).Skip(1).Select(l => int.Parse(l.Split(" | ")[2])).ToList();
                 Assert.Equal(totals.OrderByDescending(t => t), totals);
 

@@ -64,7 +64,7 @@ namespace GARLALIO.Tests
                 var showcase = Open(phone, "Clean River Poster");
                 Assert.Contains("School : \nJianguo High School", showcase);
                 Assert.Contains($"{phone.State.Showcases.Single(s => s.showcaseid == 101).showcaseCommentCount} Comments", showcase);
-                Assert.Contains("| Carla Gomez | 2026-", showcase);
+                Assert.Contains("| Carla Gomez | ", showcase);
 
                 phone.Type("Add Comment", "Lovely river");
                 var posted = phone.Tap("icon:F48A");

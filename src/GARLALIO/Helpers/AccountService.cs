@@ -43,6 +43,7 @@ namespace GARLALIO.Views.登入頁
         {
             Preferences.Clear();
             current = null;
+            FullnameService.Fullname = null;
         }
 
         
