@@ -94,15 +94,11 @@ public class LoginRecord : Dated
 public class ForumMessage : Dated
 {
     public int teamID { get; set; }
-    public string author { get; set; }
-    public string title { get; set; }
 }
 
 public class Mail : Dated
 {
     public int teamID { get; set; }
-    public string sender { get; set; }
-    public string subject { get; set; }
 }
 
 public class RubricRow

@@ -15,23 +15,11 @@ namespace Xamarin.Forms
     {
         Default,
         TwoWay,
-        OneWay,
-        OneWayToSource,
         OneTime
     }
 
     public sealed class Binding
     {
-        public Binding()
-        {
-        }
-
-        public Binding(string path, BindingMode mode = BindingMode.Default)
-        {
-            Path = path;
-            Mode = mode;
-        }
-
         public string Path { get; set; }
         public BindingMode Mode { get; set; }
         public object Source { get; set; }
@@ -207,7 +195,7 @@ namespace Xamarin.Forms
     {
         static readonly Dictionary<string, double> namedFontSizes = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase)
         {
-            ["Default"] = 14, ["Micro"] = 10, ["Small"] = 14, ["Medium"] = 17, ["Large"] = 22, ["Title"] = 24,
+            ["Small"] = 14, ["Medium"] = 17, ["Large"] = 22, ["Title"] = 24,
         };
 
         public static object To(object value, Type type)

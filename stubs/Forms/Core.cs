@@ -341,8 +341,6 @@ namespace Xamarin.Forms
     public class ResourceDictionary : Dictionary<string, object>
     {
         internal static string ImplicitKey(Type type) => type.FullName;
-
-        public void Add(Style implicitStyle) => this[ImplicitKey(implicitStyle.TargetType)] = implicitStyle;
     }
 
     [ContentProperty(nameof(Setters))]
@@ -394,34 +392,19 @@ namespace Xamarin.Forms
     public class Command : ICommand
     {
         readonly Action<object> execute;
-        readonly Func<object, bool> canExecute;
 
-        public Command(Action<object> execute, Func<object, bool> canExecute = null)
+        public Command(Action<object> execute)
         {
             this.execute = execute;
-            this.canExecute = canExecute;
-        }
-
-        public Command(Action execute, Func<bool> canExecute = null)
-            : this(o => execute(), canExecute == null ? (Func<object, bool>)null : o => canExecute())
-        {
         }
 
 #pragma warning disable CS0067
         public event EventHandler CanExecuteChanged;
 #pragma warning restore CS0067
 
-        public bool CanExecute(object parameter) => canExecute?.Invoke(parameter) ?? true;
+        public bool CanExecute(object parameter) => true;
 
         public void Execute(object parameter) => execute(parameter);
-    }
-
-    public sealed class Command<T> : Command
-    {
-        public Command(Action<T> execute, Func<T, bool> canExecute = null)
-            : base(o => execute((T)o), canExecute == null ? (Func<object, bool>)null : o => canExecute((T)o))
-        {
-        }
     }
 
     // Nobody subscribes in this app, so sending is a no-op.
@@ -430,16 +413,11 @@ namespace Xamarin.Forms
         public static void Send<TSender>(TSender sender, string message) where TSender : class
         {
         }
-
-        public static void Send<TSender, TArgs>(TSender sender, string message, TArgs args) where TSender : class
-        {
-        }
     }
 
     public static class Device
     {
         public const string Android = "Android";
-        public const string iOS = "iOS";
 
         public static string RuntimePlatform => Android;
 
@@ -476,8 +454,6 @@ namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
     // Attached UseSafeArea, written in XAML as ios:Page.UseSafeArea="true".
     public static class Page
     {
-        public static bool GetUseSafeArea(BindableObject element) => element.GetValue("Page.UseSafeArea", false);
-
         public static void SetUseSafeArea(BindableObject element, bool value) => element.SetValue("Page.UseSafeArea", value, false);
     }
 }

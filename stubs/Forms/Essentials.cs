@@ -61,10 +61,6 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess
     {
-        Unknown,
-        None,
-        Local,
-        ConstrainedInternet,
         Internet
     }
 
@@ -75,8 +71,7 @@ namespace Xamarin.Essentials
 
     public enum BrowserLaunchMode
     {
-        SystemPreferred,
-        External
+        SystemPreferred
     }
 
     public static class Browser

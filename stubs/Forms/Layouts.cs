@@ -74,11 +74,8 @@ namespace Xamarin.Forms
         public double RowSpacing { get => Get(6.0); set => Set(value, 6.0); }
         public double ColumnSpacing { get => Get(6.0); set => Set(value, 6.0); }
 
-        public static int GetRow(BindableObject bindable) => bindable.GetValue("Grid.Row", 0);
         public static void SetRow(BindableObject bindable, int value) => bindable.SetValue("Grid.Row", value, 0);
-        public static int GetColumn(BindableObject bindable) => bindable.GetValue("Grid.Column", 0);
         public static void SetColumn(BindableObject bindable, int value) => bindable.SetValue("Grid.Column", value, 0);
-        public static int GetRowSpan(BindableObject bindable) => bindable.GetValue("Grid.RowSpan", 1);
         public static void SetRowSpan(BindableObject bindable, int value) => bindable.SetValue("Grid.RowSpan", value, 1);
     }
 
@@ -98,17 +95,13 @@ namespace Xamarin.Forms
         public FlexJustify JustifyContent { get => Get<FlexJustify>(); set => Set(value); }
         public FlexAlignItems AlignItems { get => Get<FlexAlignItems>(); set => Set(value); }
 
-        public static float GetGrow(BindableObject bindable) => bindable.GetValue("FlexLayout.Grow", 0f);
         public static void SetGrow(BindableObject bindable, float value) => bindable.SetValue("FlexLayout.Grow", value, 0f);
-        public static float GetShrink(BindableObject bindable) => bindable.GetValue("FlexLayout.Shrink", 1f);
         public static void SetShrink(BindableObject bindable, float value) => bindable.SetValue("FlexLayout.Shrink", value, 1f);
     }
 
     public class AbsoluteLayout : Layout<View>
     {
-        public static Rectangle GetLayoutBounds(BindableObject bindable) => bindable.GetValue("AbsoluteLayout.LayoutBounds", default(Rectangle));
         public static void SetLayoutBounds(BindableObject bindable, Rectangle value) => bindable.SetValue("AbsoluteLayout.LayoutBounds", value, default);
-        public static AbsoluteLayoutFlags GetLayoutFlags(BindableObject bindable) => bindable.GetValue("AbsoluteLayout.LayoutFlags", AbsoluteLayoutFlags.None);
         public static void SetLayoutFlags(BindableObject bindable, AbsoluteLayoutFlags value) => bindable.SetValue("AbsoluteLayout.LayoutFlags", value, AbsoluteLayoutFlags.None);
     }
 
@@ -118,7 +111,6 @@ namespace Xamarin.Forms
         public View Content { get => Get<View>(); set => SetChild(value); }
         public ScrollOrientation Orientation { get => Get<ScrollOrientation>(); set => Set(value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => Get<ScrollBarVisibility>(); set => Set(value); }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get => Get<ScrollBarVisibility>(); set => Set(value); }
 
         internal override IEnumerable<View> LogicalViews => Content == null ? Enumerable.Empty<View>() : new[] { Content };
     }

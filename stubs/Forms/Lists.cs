@@ -65,7 +65,7 @@ namespace Xamarin.Forms
             set
             {
                 if (Set(value))
-                    ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(value, Items.IndexOf(value)));
+                    ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(value));
             }
         }
 
@@ -88,7 +88,7 @@ namespace Xamarin.Forms
             cell.SendTapped();
             if (SelectionMode != ListViewSelectionMode.None)
                 SelectedItem = item;
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, Items.IndexOf(item)));
+            ItemTapped?.Invoke(this, new ItemTappedEventArgs());
         }
 
         protected override void OnPropertyChanged(string propertyName = null)
@@ -134,28 +134,16 @@ namespace Xamarin.Forms
 
     public class SelectedItemChangedEventArgs : EventArgs
     {
-        public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex)
+        public SelectedItemChangedEventArgs(object selectedItem)
         {
             SelectedItem = selectedItem;
-            SelectedItemIndex = selectedItemIndex;
         }
 
         public object SelectedItem { get; }
-        public int SelectedItemIndex { get; }
     }
 
     public class ItemTappedEventArgs : EventArgs
     {
-        public ItemTappedEventArgs(object group, object item, int itemIndex)
-        {
-            Group = group;
-            Item = item;
-            ItemIndex = itemIndex;
-        }
-
-        public object Group { get; }
-        public object Item { get; }
-        public int ItemIndex { get; }
     }
 
     public class ItemsView : View
@@ -214,10 +202,8 @@ namespace Xamarin.Forms
     {
         public ItemsLayout(ItemsLayoutOrientation orientation)
         {
-            Orientation = orientation;
         }
 
-        public ItemsLayoutOrientation Orientation { get; }
         public SnapPointsAlignment SnapPointsAlignment { get; set; }
         public SnapPointsType SnapPointsType { get; set; }
     }

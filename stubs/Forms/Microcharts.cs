@@ -8,25 +8,21 @@ namespace Microcharts
     public enum LineMode
     {
         None,
-        Spline,
         Straight
     }
 
     public enum Orientation
     {
         Default,
-        Horizontal,
-        Vertical
+        Horizontal
     }
 
     public class ChartEntry
     {
         public ChartEntry(float value)
         {
-            Value = value;
         }
 
-        public float Value { get; }
         public string Label { get; set; }
         public string ValueLabel { get; set; }
         public SKColor Color { get; set; }

@@ -12,15 +12,10 @@ namespace Xamarin.Forms
     public interface INavigation
     {
         IReadOnlyList<Page> NavigationStack { get; }
-        IReadOnlyList<Page> ModalStack { get; }
         Task PushAsync(Page page);
-        Task PushAsync(Page page, bool animated);
         Task<Page> PopAsync();
-        Task<Page> PopAsync(bool animated);
         Task PushModalAsync(Page page);
-        Task PushModalAsync(Page page, bool animated);
         Task<Page> PopModalAsync();
-        Task<Page> PopModalAsync(bool animated);
     }
 
     // One navigation stack: a root page (made lazily) plus the pages pushed on it.
@@ -38,11 +33,7 @@ namespace Xamarin.Forms
 
         public IReadOnlyList<Page> NavigationStack => new[] { root() }.Where(p => p != null).Concat(pushed).ToList();
 
-        public IReadOnlyList<Page> ModalStack => Application.Current?.Modals.ToList() ?? new List<Page>();
-
-        public Task PushAsync(Page page) => PushAsync(page, true);
-
-        public Task PushAsync(Page page, bool animated)
+        public Task PushAsync(Page page)
         {
             page.NavigationOverride = this;
             pushed.Add(page);
@@ -50,9 +41,7 @@ namespace Xamarin.Forms
             return Task.CompletedTask;
         }
 
-        public Task<Page> PopAsync() => PopAsync(true);
-
-        public Task<Page> PopAsync(bool animated)
+        public Task<Page> PopAsync()
         {
             if (pushed.Count == 0)
                 return Task.FromResult<Page>(null);
@@ -62,13 +51,9 @@ namespace Xamarin.Forms
             return Task.FromResult(page);
         }
 
-        public Task PushModalAsync(Page page) => PushModalAsync(page, true);
+        public Task PushModalAsync(Page page) => Application.Current.PushModal(page);
 
-        public Task PushModalAsync(Page page, bool animated) => Application.Current.PushModal(page);
-
-        public Task<Page> PopModalAsync() => PopModalAsync(true);
-
-        public Task<Page> PopModalAsync(bool animated) => Application.Current.PopModal();
+        public Task<Page> PopModalAsync() => Application.Current.PopModal();
     }
 
     public class Page : VisualElement
@@ -115,21 +100,8 @@ namespace Xamarin.Forms
 
     public class NavigationPage : Page
     {
-        readonly NavigationImpl navigation;
-
-        public NavigationPage(Page root)
-        {
-            navigation = new NavigationImpl(() => root);
-            root.NavigationOverride = navigation;
-            Adopt(root);
-        }
-
         public Color BarBackgroundColor { get => Get<Color>(); set => Set(value); }
         public Color BarTextColor { get => Get<Color>(); set => Set(value); }
-
-        internal override INavigation NavigationCore => navigation;
-
-        internal override Page VisiblePage => navigation.Top;
     }
 
     public class Application : Element
@@ -159,12 +131,6 @@ namespace Xamarin.Forms
                 UpdateShown();
             }
         }
-
-        protected virtual void OnStart()
-        {
-        }
-
-        internal void SendStart() => OnStart();
 
         // The page on screen, popups aside: the top modal page, else what MainPage shows.
         internal Page ShownPage => Modals.Count > 0 ? Modals[Modals.Count - 1].VisiblePage : mainPage?.VisiblePage;

@@ -29,11 +29,7 @@ namespace Rg.Plugins.Popup.Enums
 {
     public enum MoveAnimationOptions
     {
-        Center,
-        Left,
-        Right,
-        Top,
-        Bottom
+        Center
     }
 }
 

@@ -759,7 +759,7 @@ namespace Xamarin.Forms.Platform.TextMode
             {
                 loop.Invoke(() =>
                 {
-                    createApp().SendStart();
+                    createApp();
                     return 0;
                 });
             }

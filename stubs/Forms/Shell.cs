@@ -43,15 +43,11 @@ namespace Xamarin.Forms
 
         internal override INavigation NavigationCore => (INavigation)CurrentSection?.Navigation ?? base.NavigationCore;
 
-        public static bool GetNavBarIsVisible(BindableObject obj) => obj.GetValue("Shell.NavBarIsVisible", true);
         public static void SetNavBarIsVisible(BindableObject obj, bool value) => obj.SetValue("Shell.NavBarIsVisible", value, true);
         public static bool GetTabBarIsVisible(BindableObject obj) => obj.GetValue("Shell.TabBarIsVisible", true);
         public static void SetTabBarIsVisible(BindableObject obj, bool value) => obj.SetValue("Shell.TabBarIsVisible", value, true);
-        public static Color GetTabBarBackgroundColor(BindableObject obj) => obj.GetValue("Shell.TabBarBackgroundColor", Color.Default);
         public static void SetTabBarBackgroundColor(BindableObject obj, Color value) => obj.SetValue("Shell.TabBarBackgroundColor", value, Color.Default);
-        public static Color GetTabBarUnselectedColor(BindableObject obj) => obj.GetValue("Shell.TabBarUnselectedColor", Color.Default);
         public static void SetTabBarUnselectedColor(BindableObject obj, Color value) => obj.SetValue("Shell.TabBarUnselectedColor", value, Color.Default);
-        public static Color GetTabBarTitleColor(BindableObject obj) => obj.GetValue("Shell.TabBarTitleColor", Color.Default);
         public static void SetTabBarTitleColor(BindableObject obj, Color value) => obj.SetValue("Shell.TabBarTitleColor", value, Color.Default);
     }
 

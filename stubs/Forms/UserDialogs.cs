@@ -53,16 +53,14 @@ namespace Acr.UserDialogs
 
     public class ActionSheetOption
     {
-        public ActionSheetOption(string text, Action action = null, string icon = null)
+        public ActionSheetOption(string text, Action action = null)
         {
             Text = text;
             Action = action;
-            ItemIcon = icon;
         }
 
         public string Text { get; set; }
         public Action Action { get; set; }
-        public string ItemIcon { get; set; }
     }
 
     public class ActionSheetConfig
@@ -77,15 +75,15 @@ namespace Acr.UserDialogs
             return this;
         }
 
-        public ActionSheetConfig SetCancel(string text = null, Action action = null, string icon = null)
+        public ActionSheetConfig SetCancel(string text = null)
         {
-            Cancel = new ActionSheetOption(text ?? "Cancel", action, icon);
+            Cancel = new ActionSheetOption(text ?? "Cancel");
             return this;
         }
 
         public ActionSheetConfig Add(string text, Action action = null, string icon = null)
         {
-            Options.Add(new ActionSheetOption(text, action, icon));
+            Options.Add(new ActionSheetOption(text, action));
             return this;
         }
     }

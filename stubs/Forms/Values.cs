@@ -63,8 +63,6 @@ namespace Xamarin.Forms
         public bool Equals(Color other) => isSet == other.isSet && R == other.R && G == other.G && B == other.B && A == other.A;
         public override bool Equals(object obj) => obj is Color c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(isSet, R, G, B, A);
-        public static bool operator ==(Color a, Color b) => a.Equals(b);
-        public static bool operator !=(Color a, Color b) => !a.Equals(b);
         public override string ToString() => IsDefault ? "Default" : Describe();
     }
 
@@ -90,8 +88,6 @@ namespace Xamarin.Forms
         public double Top { get; }
         public double Right { get; }
         public double Bottom { get; }
-
-        public static implicit operator Thickness(double uniform) => new Thickness(uniform);
     }
 
     public enum LayoutAlignment
@@ -195,13 +191,13 @@ namespace Xamarin.Forms
 
     public enum StackOrientation { Vertical, Horizontal }
 
-    public enum ScrollOrientation { Vertical, Horizontal, Both }
+    public enum ScrollOrientation { Vertical, Horizontal }
 
-    public enum ScrollBarVisibility { Default, Always, Never }
+    public enum ScrollBarVisibility { Default, Never }
 
     public enum TextAlignment { Start, Center, End }
 
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
+    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, TailTruncation }
 
     [Flags]
     public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
@@ -212,26 +208,26 @@ namespace Xamarin.Forms
 
     public enum SeparatorVisibility { Default, None }
 
-    public enum ListViewCachingStrategy { RetainElement, RecycleElement, RecycleElementAndDataTemplate }
+    public enum ListViewCachingStrategy { RetainElement, RecycleElementAndDataTemplate }
 
-    public enum ScrollToPosition { MakeVisible, Start, Center, End }
+    public enum ScrollToPosition { MakeVisible, Start, Center }
 
-    public enum FlexDirection { Column, ColumnReverse, Row, RowReverse }
+    public enum FlexDirection { Column, Row }
 
-    public enum FlexJustify { Start, Center, End, SpaceBetween, SpaceAround, SpaceEvenly }
+    public enum FlexJustify { Start, Center, SpaceBetween, SpaceEvenly }
 
-    public enum FlexAlignItems { Stretch, Center, Start, End }
+    public enum FlexAlignItems { Stretch, Center }
 
     [Flags]
-    public enum AbsoluteLayoutFlags { None = 0, XProportional = 1, YProportional = 2, WidthProportional = 4, HeightProportional = 8, PositionProportional = 3, SizeProportional = 12, All = 15 }
+    public enum AbsoluteLayoutFlags { None = 0, All = 15 }
 
-    public enum ItemsLayoutOrientation { Vertical, Horizontal }
+    public enum ItemsLayoutOrientation { Horizontal }
 
-    public enum SnapPointsAlignment { Start, Center, End }
+    public enum SnapPointsAlignment { Start, Center }
 
-    public enum SnapPointsType { None, Mandatory, MandatorySingle }
+    public enum SnapPointsType { None, MandatorySingle }
 
-    public enum FlyoutBehavior { Disabled, Flyout, Locked }
+    public enum FlyoutBehavior { Flyout }
 
-    public enum FlyoutHeaderBehavior { Default, Fixed, Scroll, CollapseOnScroll }
+    public enum FlyoutHeaderBehavior { Default, Fixed }
 }

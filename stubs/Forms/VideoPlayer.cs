@@ -1,5 +1,5 @@
-// Stand-in for Octane.Xamarin.Forms.VideoPlayer: a view holding its video source (set from a Uri
-// or a string); the text screen shows the source.
+// Stand-in for Octane.Xamarin.Forms.VideoPlayer: a view holding its video source (set from a
+// Uri); the text screen shows the source.
 using System;
 
 namespace Octane.Xamarin.Forms.VideoPlayer
@@ -15,11 +15,7 @@ namespace Octane.Xamarin.Forms.VideoPlayer
 
         public static VideoSource FromUri(Uri uri) => new VideoSource(uri.OriginalString);
 
-        public static VideoSource FromUri(string uri) => new VideoSource(uri);
-
         public static implicit operator VideoSource(Uri uri) => uri == null ? null : FromUri(uri);
-
-        public static implicit operator VideoSource(string uri) => uri == null ? null : FromUri(uri);
 
         public override string ToString() => url;
     }

@@ -53,16 +53,12 @@ namespace Xamarin.Forms
         public double BorderWidth { get => Get(-1.0); set => Set(value, -1.0); }
         public int CornerRadius { get => Get(-1); set => Set(value, -1); }
         public Thickness Padding { get => Get<Thickness>(); set => Set(value); }
-        public ICommand Command { get => Get<ICommand>(); set => Set(value); }
-        public object CommandParameter { get => Get<object>(); set => Set(value); }
 
         public event EventHandler Clicked;
 
         internal void SendClicked()
         {
             Clicked?.Invoke(this, EventArgs.Empty);
-            if (Command != null && Command.CanExecute(CommandParameter))
-                Command.Execute(CommandParameter);
         }
     }
 
@@ -90,18 +86,12 @@ namespace Xamarin.Forms
         {
             base.OnPropertyChanged(propertyName);
             if (propertyName == nameof(IsChecked))
-                CheckedChanged?.Invoke(this, new CheckedChangedEventArgs(IsChecked));
+                CheckedChanged?.Invoke(this, new CheckedChangedEventArgs());
         }
     }
 
     public class CheckedChangedEventArgs : EventArgs
     {
-        public CheckedChangedEventArgs(bool value)
-        {
-            Value = value;
-        }
-
-        public bool Value { get; }
     }
 
     public class Image : View
@@ -137,8 +127,6 @@ namespace Xamarin.Forms
                 return null;
             return Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
         }
-
-        public static implicit operator ImageSource(Uri uri) => uri == null ? null : FromUri(uri);
 
         public override string ToString() => Describe();
     }

@@ -18,10 +18,9 @@ namespace GARLALIO.Tests
         {
             using (var phone = Phone.LoggedIn())
             {
-                var http = new HttpClient();
-                var works = JsonConvert.DeserializeObject<List<showcase>>(http.GetStringAsync(phone.Server.Address + "/api/WorkPage?projectID=17").Result);
-                var notices = JsonConvert.DeserializeObject<List<GARLALIO.預存models.Notification>>(http.GetStringAsync(phone.Server.Address + "/api/Notice?username=amy_chen").Result);
-                var comment = JsonConvert.DeserializeObject<List<Comments>>(http.GetStringAsync(phone.Server.Address + "/api/Comment?ShowcaseID=101").Result).Last();
+                var works = JsonConvert.DeserializeObject<List<showcase>>(phone.Api("/api/WorkPage?projectID=17"));
+                var notices = JsonConvert.DeserializeObject<List<GARLALIO.預存models.Notification>>(phone.Api("/api/Notice?username=amy_chen"));
+                var comment = JsonConvert.DeserializeObject<List<Comments>>(phone.Api("/api/Comment?ShowcaseID=101")).Last();
                 var poster = works.Single(w => w.showcaseid == 101);
                 var team13 = works.Where(w => w.teamID == 13).ToList();
 

@@ -89,6 +89,13 @@ namespace GARLALIO.Tests
             return int.Parse(lines[skip].Groups[1].Value);
         }
 
+        /// <summary>What the API stand-in answers to a GET of <paramref name="path"/>.</summary>
+        public string Api(string path)
+        {
+            using (var response = new HttpClient().Send(new HttpRequestMessage(HttpMethod.Get, Server.Address + path)))
+                return new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
+        }
+
         public T OnMain<T>(Func<T> f) => Screen.OnMain(f);
 
         /// <summary>Waits for what the app sends in the background (not tracked by the screen) to reach the server.</summary>

@@ -22,7 +22,7 @@ namespace GARLALIO.Tests
                 var week = phone.Tap("Planet Pals");
                 Assert.Contains("2 | Planet Pals | img:icon:F140", week);
                 Assert.Contains("This Week's Team Activity of Planet Pals", week);
-                var server = JObject.Parse(new HttpClient().GetStringAsync(phone.Server.Address + "/api/TeamRanking?teamID=15&projectID=17").Result);
+                var server = JObject.Parse(phone.Api("/api/TeamRanking?teamID=15&projectID=17"));
                 Assert.Equal((string)server["login"], After(week, "Frequency of Login："));
                 Assert.Equal((string)server["artifact"], After(week, "Feedback on Artifact："));
                 Assert.Equal((string)server["received"], After(week, "Feedback Received："));
