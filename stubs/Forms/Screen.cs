@@ -420,21 +420,25 @@ namespace Xamarin.Forms.Platform.TextMode
             return Targets.Count;
         }
 
-        void Render(object node, bool disabled)
+        void Render(object node, bool disabled) => Walk(node, disabled, Lines.Add, RenderTappable);
+
+        // Visits the visible tree below node: texts of plain elements go to text, a tappable
+        // element (with what it holds) goes to tappable instead.
+        void Walk(object node, bool disabled, Action<string> text, Action<object, Target, bool> tappable)
         {
             if (node == null || node is VisualElement hidden && !hidden.IsVisible)
                 return;
             if (IsTappable(node, out var target))
             {
-                RenderTappable(node, target, disabled);
+                tappable(node, target, disabled);
                 return;
             }
             disabled |= node is VisualElement ve && !ve.IsEnabled;
-            var text = LeafText(node);
-            if (text != null)
-                Lines.Add(text);
+            var own = LeafText(node);
+            if (own != null)
+                text(own);
             foreach (var child in Children(node))
-                Render(child, disabled);
+                Walk(child, disabled, text, tappable);
         }
 
         // One line for the tappable element with the texts of what it holds; the tappable
@@ -448,28 +452,11 @@ namespace Xamarin.Forms.Platform.TextMode
             if (own != null)
                 texts.Add(own);
             foreach (var child in Children(node))
-                Collect(child, disabled, texts, nested);
+                Walk(child, disabled, texts.Add, (n, _, d) => nested.Add((n, d)));
             var prefix = disabled ? "[-] " : $"[{Number(target)}] ";
             Lines.Add(prefix + string.Join(" | ", texts));
             foreach (var (child, childDisabled) in nested)
                 Render(child, childDisabled);
-        }
-
-        void Collect(object node, bool disabled, List<string> texts, List<(object, bool)> nested)
-        {
-            if (node == null || node is VisualElement hidden && !hidden.IsVisible)
-                return;
-            if (IsTappable(node, out _))
-            {
-                nested.Add((node, disabled));
-                return;
-            }
-            disabled |= node is VisualElement ve && !ve.IsEnabled;
-            var text = LeafText(node);
-            if (text != null)
-                texts.Add(text);
-            foreach (var child in Children(node))
-                Collect(child, disabled, texts, nested);
         }
 
         static bool IsTappable(object node, out Target target)

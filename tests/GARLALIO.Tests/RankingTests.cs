@@ -8,6 +8,9 @@ namespace GARLALIO.Tests
     {
         static string Line(string screen, string startsWith) => screen.Split('\n').First(l => l.StartsWith(startsWith));
 
+        /// <summary>The Totals column of the ranking list, below the member's own row.</summary>
+        static List<int> ListTotals(string screen) => screen.Split('\n').Where(l => l.StartsWith("[") && l.Contains(" | img:icon:F1D9 Black")).Skip(1).Select(l => int.Parse(l.Split(" | ")[2])).ToList();
+
         static string After(string screen, string label) => screen.Split('\n').SkipWhile(l => l != label).Skip(1).First();
 
         [Fact]
@@ -68,13 +71,13 @@ namespace GARLALIO.Tests
                 Assert.Contains($"] 2 | Carla Gomez | {logins} | ", time.Substring(time.IndexOf("[9]")));
                 var month = new[] { "Jan.", "Feb.", "Mar.", "Apr.", "May", "Jun.", "Jul.", "Aug.", "Sep.", "Oct", "Nov.", "Dec." }[DateTime.Today.Month - 1];
                 Assert.Matches($@"^chart: (\S+=\d+, )*{Regex.Escape(month)}={phone.State.Logins.Count(l => l.username == "carla_gomez" && l.type == 1 && l.at.Month == DateTime.Today.Month && l.at.Year == DateTime.Today.Year)}$", Line(time, "chart: "));
-                var totals = time.Split('\n').Where(l => l.StartsWith("[") && l.Contains(" | img:icon:F1D9 Black")).Skip(1).Select(l => int.Parse(l.Split(" | ")[2])).ToList();
+                var totals = ListTotals(time);
                 Assert.Equal(totals.OrderByDescending(t => t), totals);
 
                 var frequency = phone.Tap("Time");
                 Assert.Contains("[2] Frequency | ", frequency);
                 var stay = phone.State.StayTotal("carla_gomez");
-                var durations = frequency.Split('\n').Where(l => l.StartsWith("[") && l.Contains(" | img:icon:F1D9 Black")).Skip(1).Select(l => int.Parse(l.Split(" | ")[2])).ToList();
+                var durations = ListTotals(frequency);
                 Assert.Equal(durations.OrderByDescending(t => t), durations);
                 var place = durations.IndexOf(stay) + 1;
                 Assert.Contains($"[8] {place} | Carla Gomez | {stay} | ", frequency);

@@ -21,12 +21,7 @@ namespace GARLALIO.Models
             set { SetProperty(ref question, value); }
         }
 
-        private int totalquestion;
-        public int Totalquestion
-        {
-            get { return totalquestion; }
-            set { SetProperty(ref totalquestion, value); }
-        }
+        public int Totalquestion => questions.Count;
 
         public ICommand LoadNext { get; }
         public ICommand LoadPre { get; }
@@ -55,7 +50,6 @@ namespace GARLALIO.Models
                     .Select((o, j) => new AnswerModel { Id = (j + 1).ToString(), Context = o })
                     .Where(a => !string.IsNullOrEmpty(a.Context)).ToList()
             }).ToList();
-            Totalquestion = questions.Count;
             //參數為目前題號，沒有題號時顯示第一題
             LoadNext = new Command(id => Show((id as int?) ?? 0));
             LoadPre = new Command(id => Show(((id as int?) ?? 2) - 2));
