@@ -407,11 +407,24 @@ namespace Xamarin.Forms
         public void Execute(object parameter) => execute(parameter);
     }
 
-    // Nobody subscribes in this app, so sending is a no-op.
+    // Hands each message to the callbacks subscribed to it for that sender type: the platform
+    // head's side (the Android head turns the screen on "FullSensor" / "ToPortrait").
     public static class MessagingCenter
     {
+        static readonly List<(string Message, Type Sender, Action<object> Callback)> subscriptions = new List<(string, Type, Action<object>)>();
+
+        public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback) where TSender : class
+        {
+            lock (subscriptions)
+                subscriptions.Add((message, typeof(TSender), sender => callback((TSender)sender)));
+        }
+
         public static void Send<TSender>(TSender sender, string message) where TSender : class
         {
+            List<Action<object>> callbacks;
+            lock (subscriptions)
+                callbacks = subscriptions.Where(s => s.Message == message && s.Sender.IsAssignableFrom(typeof(TSender))).Select(s => s.Callback).ToList();
+            callbacks.ForEach(c => c(sender));
         }
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Essentials: Preferences (kept in a JSON file under the local application
-// data folder), Connectivity (always on the internet) and Browser (shown on the text screen).
+// data folder), Connectivity (on the internet unless a test turns it off) and Browser (shown on
+// the text screen).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,12 +62,13 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess
     {
+        None,
         Internet
     }
 
     public static class Connectivity
     {
-        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
+        public static NetworkAccess NetworkAccess { get; set; } = NetworkAccess.Internet;
     }
 
     public enum BrowserLaunchMode

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Backend;
@@ -17,6 +19,7 @@ namespace GARLALIO.Tests
         public BackendServer Server { get; }
         public Screen Screen { get; }
         public Academy State => Server.State;
+        HttpListener relay;
 
         static Phone()
         {
@@ -37,6 +40,7 @@ namespace GARLALIO.Tests
             var server = BackendServer.Start();
             Environment.SetEnvironmentVariable("GARLALIO_API", api ?? server.Address);
             NewProcess();
+            Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
             Xamarin.Essentials.Preferences.Clear();
             if (remembered != null)
             {
@@ -98,6 +102,48 @@ namespace GARLALIO.Tests
 
         public T OnMain<T>(Func<T> f) => Screen.OnMain(f);
 
+        static void PointAppAt(string address) => typeof(App).Assembly.GetType("GARLALIO.webApi").GetField("Address").SetValue(null, address);
+
+        /// <summary>From now on every API call fails with an error status; with false, the API works again.</summary>
+        public void FailApi(bool failing = true) => PointAppAt(failing ? Server.Address + "/down" : Server.Address);
+
+        /// <summary>
+        /// Points the app at a relay to the API stand-in, as a slow network would be: before passing a request on,
+        /// it waits up to two seconds for the app's main thread to run what is posted to it. Returns the requests
+        /// that found the main thread held (waiting for that very request).
+        /// </summary>
+        public List<string> WatchMainThread()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var address = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}";
+            free.Stop();
+            relay = new HttpListener();
+            relay.Prefixes.Add(address + "/");
+            relay.Start();
+            var held = new List<string>();
+            Task.Run(async () =>
+            {
+                using (var client = new HttpClient())
+                    while (relay.IsListening)
+                    {
+                        var context = await relay.GetContextAsync();
+                        if (!Task.Run(() => Screen.OnMain(() => 0)).Wait(2000))
+                            lock (held)
+                                held.Add(context.Request.Url.AbsolutePath);
+                        using (var answer = await client.GetAsync(Server.Address + context.Request.RawUrl))
+                        {
+                            context.Response.StatusCode = (int)answer.StatusCode;
+                            context.Response.ContentType = "application/json";
+                            await context.Response.OutputStream.WriteAsync(await answer.Content.ReadAsByteArrayAsync());
+                            context.Response.Close();
+                        }
+                    }
+            });
+            PointAppAt(address);
+            return held;
+        }
+
         /// <summary>Waits for what the app sends in the background (not tracked by the screen) to reach the server.</summary>
         public static void Until(Func<bool> condition)
         {
@@ -110,6 +156,7 @@ namespace GARLALIO.Tests
         {
             var errors = Screen.Errors.ToList();
             Screen.Dispose();
+            relay?.Close();
             Server.Dispose();
             Assert.Empty(errors);
         }
