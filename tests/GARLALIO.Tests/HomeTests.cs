@@ -27,6 +27,7 @@ namespace GARLALIO.Tests
         {
             using (var phone = Phone.LoggedIn())
             {
+                var held = phone.WatchMainThread();
                 phone.Tap("icon:FD35");
                 Assert.Contains("[2] img:icon:F09C White", phone.Do("back"));
 
@@ -36,6 +37,7 @@ namespace GARLALIO.Tests
                 phone.Server.State.Notices.Add(new Notice { id = 9, type = 2, sender = "Dan Smith", receiver = "13", showcaseid = 101, projectid = 17, at = DateTime.Now });
                 phone.Do("go TRanking");
                 Assert.Contains("[2] img:icon:FD35 Yellow", phone.Do("go Home"));
+                Assert.Empty(held);
             }
         }
 
@@ -89,6 +91,22 @@ namespace GARLALIO.Tests
                 phone.Tap("icon:F141");
                 phone.Do("back");
                 Assert.DoesNotContain(phone.Tap("icon:F09C").Split('\n'), l => l.EndsWith(" | New"));
+
+                phone.FailApi();
+                Assert.Contains("Unable to connect to the network", phone.Tap("New Response"));
+                phone.Answer("OK");
+                phone.FailApi(false);
+                Assert.StartsWith("== ShowcaseContent ==", phone.Tap("New Response"));
+            }
+        }
+
+        [Fact]
+        public void J6_AfterHomeFailedToLoad_TheBellOpensAnEmptyList()
+        {
+            using (var phone = Phone.Start(remembered: "amy_chen", api: "http://127.0.0.1:9"))
+            {
+                Assert.StartsWith("== notification ==", phone.Tap("icon:F09C"));
+                Assert.Empty(phone.Screen.Errors);
             }
         }
 

@@ -64,7 +64,8 @@ namespace GARLALIO.Tests
         {
             using (var phone = Phone.Start(api: "http://127.0.0.1:9"))
             {
-                var screen = phone.Login("amy_chen", "amy2024");
+                Assert.Contains("Unable to connect to the network", phone.Login("amy_chen", "amy2024"));
+                var screen = phone.Answer("OK");
                 Assert.StartsWith("== LoginPage ==", screen);
                 Assert.DoesNotContain("loading:", screen);
                 Assert.Matches(@"\[\d+\] img:icon:F135 White \| GO!", screen);

@@ -60,10 +60,25 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
+        public void J7_J8_WithTheApiFailing_TheRankingTabsStayUp()
+        {
+            using (var phone = Phone.LoggedIn())
+            {
+                phone.FailApi();
+                Assert.StartsWith("== RankPage ==", phone.Do("go TRanking"));
+                phone.Do("go IRanking");
+                Assert.Contains("[2] Frequency | ", phone.Tap("Time"));
+                phone.Tap("(Month)");
+                Assert.Empty(phone.Screen.Errors);
+            }
+        }
+
+        [Fact]
         public void J8_IndividualRanking_ShowsOwnRankChartsAndList_TimeAndFrequencyResort()
         {
             using (var phone = Phone.LoggedIn("carla_gomez", "carla2024"))
             {
+                var held = phone.WatchMainThread();
                 var time = phone.Do("go IRanking");
                 Assert.Contains(phone.State.Activities, a => a.kind == "IndividualView" && a.username == "carla_gomez");
                 var logins = phone.State.LoginCount("carla_gomez");
@@ -88,6 +103,7 @@ namespace GARLALIO.Tests
                 var week = Line(phone.Tap("(Week)"), "chart: ");
                 Assert.Contains(today + "=", week);
                 Assert.DoesNotContain(DateTime.Today.AddDays(-7).ToString("MM/dd") + "=", week);
+                Assert.Empty(held);
             }
         }
 
@@ -97,6 +113,7 @@ namespace GARLALIO.Tests
             using (var phone = Phone.LoggedIn())
             {
                 phone.Do("go IRanking");
+                var held = phone.WatchMainThread();
                 phone.Type("Username / FirstName", "be");
                 Assert.Contains("Keyword must be at least 3 characters", phone.Tap("icon:F016"));
                 phone.Answer("OK");
@@ -117,6 +134,7 @@ namespace GARLALIO.Tests
                 var list = ben.Substring(ben.IndexOf("[9]"));
                 var place = list.Split('\n').TakeWhile(l => !l.Contains("| Ben Lee |")).Count() + 1;
                 Assert.Contains($"[8] {place} | Ben Lee | {phone.State.LoginCount("ben_lee")} | ", ben);
+                Assert.Empty(held);
             }
         }
 
@@ -126,12 +144,14 @@ namespace GARLALIO.Tests
             using (var phone = Phone.LoggedIn())
             {
                 phone.Do("go IRanking");
+                var held = phone.WatchMainThread();
                 var popup = phone.Tap("| Dan Smith |");
                 Assert.StartsWith("== popup SearchMemberPopupPage ==", popup);
                 Assert.Contains("Teacher", popup);
                 Assert.Contains("dan.smith@example.edu", popup);
                 Assert.Contains(phone.State.Activities, a => a.kind == "Individual_InformationView" && a.detail == "dan_smith");
                 Assert.StartsWith("== IndividualRankingPage ==", phone.Tap("icon:F156"));
+                Assert.Empty(held);
             }
         }
     }

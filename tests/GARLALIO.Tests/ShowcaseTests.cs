@@ -1,3 +1,6 @@
+using GARLALIO.Views.作品集頁;
+using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xunit;
 
 namespace GARLALIO.Tests
@@ -91,8 +94,35 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
+        public void J10_WithTheApiFailing_TheCommentPagesStayUp_AndAFailedPostSaysSo()
+        {
+            using (var phone = Phone.LoggedIn())
+            {
+                Open(phone, "Clean River Poster");
+                phone.Tap("Beautiful colours");
+                phone.FailApi();
+                Assert.StartsWith("== SecondComment ==", phone.Tap("Thank you! We painted it by hand."));
+                phone.Type("Add Comment", "Acrylics");
+                Assert.Contains("Unable to connect to the network", phone.Tap("icon:F48A"));
+                phone.Answer("OK");
+
+                Assert.StartsWith("== FirstComment ==", phone.Do("back"));
+                phone.Type("Add Comment", "We used river water");
+                Assert.Contains("Unable to connect to the network", phone.Tap("icon:F48A"));
+                phone.Answer("OK");
+
+                Assert.StartsWith("== ShowcaseContent ==", phone.Do("back"));
+                phone.Type("Add Comment", "Lovely river");
+                Assert.Contains("Unable to connect to the network", phone.Tap("icon:F48A"));
+                Assert.Empty(phone.Screen.Errors);
+            }
+        }
+
+        [Fact]
         public void J11_TheArtifact_OpensAsPhotoVideoOrInTheBrowser()
         {
+            var portrait = 0;
+            MessagingCenter.Subscribe<VideoPlay>(this, "ToPortrait", page => portrait++);
             using (var phone = Phone.LoggedIn())
             {
                 Open(phone, "Clean River Poster");
@@ -108,6 +138,10 @@ namespace GARLALIO.Tests
                 Assert.Contains("Interview with a Fisherman", video);
                 Assert.Contains("video: http://files.example/HW/hw17_13_2.mp4", video);
                 Assert.StartsWith("== ShowcaseContent ==", phone.Tap("icon:F156"));
+                Assert.Equal(1, portrait);
+                phone.Tap(Play);
+                Assert.StartsWith("== ShowcaseContent ==", phone.Do("back"));
+                Assert.Equal(2, portrait);
 
                 phone.Tap("icon:F141");
                 Open(phone, "Soil Health Report");
@@ -145,7 +179,12 @@ namespace GARLALIO.Tests
                 Assert.Contains("[x]\nStriking", phone.Text);
                 phone.Tap("Next");
 
+                phone.FailApi();
+                Assert.Contains("Unable to connect to the network", phone.Tap("(Submit)"));
+                phone.Answer("OK");
+                var held = phone.WatchMainThread();
                 Assert.Contains("Thank you for your invaluable feedback!", phone.Tap("(Submit)"));
+                Assert.Empty(held);
                 Assert.StartsWith("== ShowcaseContent ==", phone.Answer("OK"));
                 var answer = phone.State.RubricAnswers.Single(a => a.username == "amy_chen" && a.showcaseid == 101);
                 Assert.Equal(new[] { 2, 4, 1 }, answer.answers.Take(3));
@@ -160,6 +199,10 @@ namespace GARLALIO.Tests
             using (var phone = Phone.LoggedIn())
             {
                 Open(phone, "Soil Health Report");
+                Connectivity.NetworkAccess = NetworkAccess.None;
+                Assert.Contains("Unable to connect to the network", phone.Tap("icon:F4F0"));
+                phone.Answer("OK");
+                Connectivity.NetworkAccess = NetworkAccess.Internet;
                 var likert = phone.Tap("icon:F4F0");
                 Assert.StartsWith("== LikertScale ==", likert);
                 Assert.Contains("You have not completed the score yet !", phone.Tap("(Submit)"));
@@ -170,7 +213,12 @@ namespace GARLALIO.Tests
                 Assert.Single(checkedOne.Split('\n'), l => l.EndsWith("[x]"));
                 Assert.Contains("[x]\nimg:http://assets.example/images/good.png", checkedOne);
 
+                phone.FailApi();
+                Assert.Contains("Unable to connect to the network", phone.Tap("(Submit)"));
+                phone.Answer("OK");
+                var held = phone.WatchMainThread();
                 Assert.Contains("Thank you for your invaluable feedback!", phone.Tap("(Submit)"));
+                Assert.Empty(held);
                 phone.Answer("OK");
                 Assert.Contains(phone.State.StarRatings, r => r.username == "amy_chen" && r.showcaseid == 103 && r.score == 4);
                 Assert.Contains("You have finished the rubric", phone.Tap("icon:F4F0"));

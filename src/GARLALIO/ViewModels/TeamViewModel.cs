@@ -60,7 +60,7 @@ namespace GARLALIO.ViewModels
             catch (System.Threading.Tasks.TaskCanceledException) { }
             catch (System.Exception) { }
 
-            TeamRanking = TeamRanking.OrderByDescending(p => p.COCPoint).ToList(); //依總積分排序車隊
+            TeamRanking = (TeamRanking ?? new List<TeamModel>()).OrderByDescending(p => p.COCPoint).ToList(); //依總積分排序車隊
 
             int current = 1;
             for (int i = 0; i < TeamRanking.Count(); i++)

@@ -78,10 +78,10 @@ namespace GARLALIO.Views.作品集頁
                     {
                         using (var httpClient = new HttpClient())
                         {
-                            var response = httpClient.GetAsync($"{webApi.Address}/api/ReplyRubric?username={username}&"
+                            var response = await httpClient.GetAsync($"{webApi.Address}/api/ReplyRubric?username={username}&"
                                 + $"rubricCount={AnsCount}&rubricWeek={RubricWeek}&rubricAnswer1={answers[0]}&rubricAnswer2={answers[1]}&" +
                                 $"rubricAnswer3={answers[2]}&rubricAnswer4={answers[3]}&rubricAnswer5={answers[4]}&rubricAnswer6={answers[5]}&" +
-                                $"rubricAnswer7={answers[6]}&rubricProjectID={RubricProjectID}&rubricShowcaseID={Showcaseid}").Result;
+                                $"rubricAnswer7={answers[6]}&rubricProjectID={RubricProjectID}&rubricShowcaseID={Showcaseid}");
 
                             response.EnsureSuccessStatusCode();
                             var result = JsonConvert.DeserializeObject<string>(await response.Content.ReadAsStringAsync());
@@ -94,14 +94,17 @@ namespace GARLALIO.Views.作品集頁
                     }
                     catch (HttpRequestException)
                     {
+                        await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                         return;
                     }
                     catch (TaskCanceledException)
                     {
+                        await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                         return;
                     }
                     catch (Exception)
                     {
+                        await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                         return;
                     }
                 }

@@ -68,7 +68,7 @@ namespace GARLALIO.Views.首頁
                     using (var httpClient = new HttpClient())
                     {
                         //取得個人資料
-                        var response = httpClient.GetAsync(webApi.Address + "/api/UserDetail?username=" + username).Result;
+                        var response = await httpClient.GetAsync(webApi.Address + "/api/UserDetail?username=" + username);
                         response.EnsureSuccessStatusCode();
                         var content = await response.Content.ReadAsStringAsync();
                         userDetail = JsonConvert.DeserializeObject<UserDetail>(content);
@@ -76,7 +76,7 @@ namespace GARLALIO.Views.首頁
                         int? projectpiont = userDetail.projectID == null ? 0 : userDetail.projectID;
 
                         //取得公告資料
-                        var response1 = httpClient.GetAsync(String.Format("{0}/api/Notice?username={1}&fullname={2}&projectid={3}&teamid={4}", webApi.Address, userDetail.username , userDetail.fullname, projectpiont, userDetail.Teamid)).Result;
+                        var response1 = await httpClient.GetAsync(String.Format("{0}/api/Notice?username={1}&fullname={2}&projectid={3}&teamid={4}", webApi.Address, userDetail.username , userDetail.fullname, projectpiont, userDetail.Teamid));
                         response1.EnsureSuccessStatusCode();
                         var response1Data = await response1.Content.ReadAsStringAsync();
                         var data1 = JsonConvert.DeserializeObject<IEnumerable<Notification>>(response1Data);
@@ -186,7 +186,7 @@ namespace GARLALIO.Views.首頁
                 #endregion
 
 
-                await Navigation.PushAsync(new GARLALIO.Views.首頁.notification(notice));
+                await Navigation.PushAsync(new GARLALIO.Views.首頁.notification(notice ?? new List<Notification>()));
 
 
             }

@@ -95,15 +95,22 @@ namespace GARLALIO.Views.首頁
             }
             catch (System.Net.Http.HttpRequestException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 return;
             }
             catch (System.Threading.Tasks.TaskCanceledException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 return;
             }
             catch (System.Exception)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 return;
+            }
+            finally
+            {
+                Device.BeginInvokeOnMainThread(() => listview.IsEnabled = true);
             }
         }
 

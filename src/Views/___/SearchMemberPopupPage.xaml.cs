@@ -25,7 +25,7 @@ namespace GARLALIO.Views.搜尋頁
 			{
 				using (HttpClient client = new HttpClient())
 				{
-					HttpResponseMessage response = client.GetAsync(webApi.Address + "/api/UserDetail?username=" + Username).Result;
+					HttpResponseMessage response = await client.GetAsync(webApi.Address + "/api/UserDetail?username=" + Username);
 					response.EnsureSuccessStatusCode();
 					var content = await response.Content.ReadAsStringAsync();
 					userDetail = JsonConvert.DeserializeObject<UserDetail>(content);

@@ -91,7 +91,7 @@ namespace GARLALIO.Views.作品集頁
                 {
                     using (HttpClient httpClient = new HttpClient())
                     {
-                        HttpResponseMessage responseMessage = httpClient.GetAsync($"{webApi.Address}/api/FiveStar?username={Uri.EscapeDataString(username ?? "")}&showcaseID={showcaseId}&score={classId}").Result;
+                        HttpResponseMessage responseMessage = await httpClient.GetAsync($"{webApi.Address}/api/FiveStar?username={Uri.EscapeDataString(username ?? "")}&showcaseID={showcaseId}&score={classId}");
                         responseMessage.EnsureSuccessStatusCode();
                         var resultJson = await responseMessage.Content.ReadAsStringAsync();
                         var result = JsonConvert.DeserializeObject<string>(resultJson);
@@ -104,12 +104,15 @@ namespace GARLALIO.Views.作品集頁
                 }
                 catch (HttpRequestException)
                 {
+                    await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                 }
                 catch (TaskCanceledException)
                 {
+                    await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                 }
                 catch (Exception)
                 {
+                    await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                 }
             }
             else

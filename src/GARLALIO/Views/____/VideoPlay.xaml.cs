@@ -15,7 +15,18 @@ namespace GARLALIO.Views.作品集頁
             Url = url;
             BindingContext = this;
             title.Text = homeworkname;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
             MessagingCenter.Send(this, "FullSensor");
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            Xamarin.Forms.MessagingCenter.Send(this, "ToPortrait");//通知訊息
         }
 
         protected override void OnSizeAllocated(double width, double height)
@@ -36,7 +47,6 @@ namespace GARLALIO.Views.作品集頁
         //關閉留言頁
         private async void CloseComment_Clicked(object sender, EventArgs e)
         {
-            Xamarin.Forms.MessagingCenter.Send(this, "ToPortrait");//通知訊息
             await Navigation.PopAsync();
         }
     }

@@ -63,7 +63,7 @@ namespace GARLALIO.Views.個人排名頁
             base.OnAppearing();
             if (NetWorkService.HasNetwork == false) { await DisplayAlert("Alert", "Unable to connect to the network", "OK"); return; }
             flag = "y";
-            _viewModel.LoadData(username, flag);
+            await _viewModel.LoadData(username, flag);
 
             YearButton.TextColor = Color.Black;
             MonthButton.TextColor = Color.White;
@@ -129,7 +129,7 @@ namespace GARLALIO.Views.個人排名頁
                 return;
             }
 
-            _viewModel.SearchDetail(user);
+            await _viewModel.SearchDetail(user);
             UserDialogs.Instance.ActionSheet((_viewModel.Arc));
             searchEntry.Text = null;
         }
@@ -179,8 +179,8 @@ namespace GARLALIO.Views.個人排名頁
             MonthButton.TextColor = Color.White;
             WeekButton.TextColor = Color.White;
             flag = "y";
-            _viewModel.update(username, flag);
-            foreach (var item in _viewModel.LoginStay)
+            await _viewModel.update(username, flag);
+            foreach (var item in _viewModel.LoginStay ?? new List<GARLALIO.預存models.LoginStayTime>())
             {
                 Time.Add(new ChartEntry(item.loginCounter) { Label = change1(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
                 Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change1(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
@@ -228,8 +228,8 @@ namespace GARLALIO.Views.個人排名頁
             MonthButton.TextColor = Color.Black;
             WeekButton.TextColor = Color.White;
             flag = "m";
-            _viewModel.update(username, flag);
-            foreach (var item in _viewModel.LoginStay)
+            await _viewModel.update(username, flag);
+            foreach (var item in _viewModel.LoginStay ?? new List<GARLALIO.預存models.LoginStayTime>())
             {
                 Time.Add(new ChartEntry(item.loginCounter) { Label = change3(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
                 Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change3(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
@@ -275,8 +275,8 @@ namespace GARLALIO.Views.個人排名頁
             MonthButton.TextColor = Color.White;
             WeekButton.TextColor = Color.Black;
             flag = "w";
-            _viewModel.update(username, flag);
-            foreach (var item in _viewModel.LoginStay)
+            await _viewModel.update(username, flag);
+            foreach (var item in _viewModel.LoginStay ?? new List<GARLALIO.預存models.LoginStayTime>())
             {
                 Time.Add(new ChartEntry(item.loginCounter) { Label = change2(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
                 Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change2(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });

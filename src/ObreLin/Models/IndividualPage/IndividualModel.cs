@@ -79,14 +79,14 @@ namespace GARLALIO.Models
         }
         private GARLALIO.預存models.IndividualSearch searchPeopleData;
 
-        public async void LoadData(string username, string flag)
+        public async System.Threading.Tasks.Task LoadData(string username, string flag)
         {
             try
             {
                 using (HttpClient http = new HttpClient())
                 {
                     #region LoginStay
-                    var LoginStayReq = http.GetAsync(webApi.Address + "/api/LoginStay?username=" + username + "&flag=" + flag).Result;
+                    var LoginStayReq = await http.GetAsync(webApi.Address + "/api/LoginStay?username=" + username + "&flag=" + flag);
                     LoginStayReq.EnsureSuccessStatusCode();
                     var LoginStayrawData = await LoginStayReq.Content.ReadAsStringAsync();
 
@@ -162,14 +162,14 @@ namespace GARLALIO.Models
         /// <summary>
         /// 快速選擇時間區間
         /// </summary>
-        public async void update(string username, string flag)
+        public async System.Threading.Tasks.Task update(string username, string flag)
         {
             try
             {
                 using (HttpClient http = new HttpClient())
                 {
                     #region LoginStay
-                    var LoginStayReq = http.GetAsync(webApi.Address + "/api/LoginStay?username=" + username + "&flag=" + flag).Result;
+                    var LoginStayReq = await http.GetAsync(webApi.Address + "/api/LoginStay?username=" + username + "&flag=" + flag);
                     LoginStayReq.EnsureSuccessStatusCode();
                     var LoginStayrawData = await LoginStayReq.Content.ReadAsStringAsync();
 
@@ -195,17 +195,21 @@ namespace GARLALIO.Models
 
         public async void change(bool time)
         {
+            if (Data == null)
+            {
+                return;
+            }
             if (time)
             {
                 Data = Data.OrderByDescending(p => p.totalCount).ThenByDescending(s => s.totalduringCount).ToList();
                 Rankoption = Data.ConvertAll(PointFToTime).Take(100).ToList();
-                Time = SearchPeopleData.loginCounter;
+                Time = SearchPeopleData?.loginCounter ?? 0;
             }
             else
             {
                 Data = Data.OrderByDescending(p => p.totalduringCount).ThenByDescending(s => s.totalCount).ToList();
                 Rankoption = Data.ConvertAll(PointFToFrequency).Take(100).ToList();
-                Time = SearchPeopleData.loginDurationTotal;
+                Time = SearchPeopleData?.loginDurationTotal ?? 0;
             }
 
 
@@ -270,7 +274,7 @@ namespace GARLALIO.Models
             }
         }
 
-        public async void SearchDetail(string key)
+        public async System.Threading.Tasks.Task SearchDetail(string key)
         {
             List<GARLALIO.預存models.SearchPeople> Users = new List<GARLALIO.預存models.SearchPeople>();
             try
@@ -278,7 +282,7 @@ namespace GARLALIO.Models
                 using (HttpClient http = new HttpClient())
                 {
 
-                    var ReqData = http.GetAsync(webApi.Address + "/api/SearchPeople?condition=" + key).Result;
+                    var ReqData = await http.GetAsync(webApi.Address + "/api/SearchPeople?condition=" + key);
                     ReqData.EnsureSuccessStatusCode();
 
                     var rawData = await ReqData.Content.ReadAsStringAsync();
@@ -287,8 +291,8 @@ namespace GARLALIO.Models
                     Users.ForEach(p => {
                         p.fullname = p.firstname + " " + p.lastname + "(" + p.username + ")";
                     });
-                    var DataReqView = http.GetAsync(webApi.Address + "/api/Individual_Search?username=" + AccountService.Current + "&keyword=" + key);
-                    DataReqView.Result.EnsureSuccessStatusCode();
+                    var DataReqView = await http.GetAsync(webApi.Address + "/api/Individual_Search?username=" + AccountService.Current + "&keyword=" + key);
+                    DataReqView.EnsureSuccessStatusCode();
                 }
             }
             catch (System.Net.Http.HttpRequestException httpEx)

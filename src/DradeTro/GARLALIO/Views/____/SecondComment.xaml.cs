@@ -29,17 +29,23 @@ namespace GARLALIO.Views.作品集頁
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            using (HttpClient client = new HttpClient())
+            try
             {
-                HttpResponseMessage response = await client.GetAsync($"{webApi.Address}/api/MoreComment?ShowcaseID=" + Commentdata.commentShowcaseID + "&orderID=" + Commentdata.orderID).ConfigureAwait(false);
-                response.EnsureSuccessStatusCode();
-                var jsonString = await response.Content.ReadAsStringAsync();
-                ReplyComments = JsonConvert.DeserializeObject<IEnumerable<Comments>>(jsonString).ToList();
-                Device.BeginInvokeOnMainThread(() =>
+                using (HttpClient client = new HttpClient())
                 {
-                    CommentsList.ItemsSource = ReplyComments;
-                });
+                    HttpResponseMessage response = await client.GetAsync($"{webApi.Address}/api/MoreComment?ShowcaseID=" + Commentdata.commentShowcaseID + "&orderID=" + Commentdata.orderID).ConfigureAwait(false);
+                    response.EnsureSuccessStatusCode();
+                    var jsonString = await response.Content.ReadAsStringAsync();
+                    ReplyComments = JsonConvert.DeserializeObject<IEnumerable<Comments>>(jsonString).ToList();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        CommentsList.ItemsSource = ReplyComments;
+                    });
+                }
             }
+            catch (HttpRequestException) { }
+            catch (TaskCanceledException) { }
+            catch (Exception) { }
         }
         async void CloseComment_Clicked(object sender, EventArgs e)
         {
@@ -81,9 +87,9 @@ namespace GARLALIO.Views.作品集頁
                     });
                 }
             }
-            catch (HttpRequestException) { }
-            catch (TaskCanceledException) { }
-            catch (Exception) { }
+            catch (HttpRequestException) { Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
+            catch (TaskCanceledException) { Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
+            catch (Exception) { Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
         }
     }
 }

@@ -113,12 +113,15 @@ namespace GARLALIO.Views.登入頁
                         }
                         catch (HttpRequestException)
                         {
+                            await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                         }
                         catch (TaskCanceledException)
                         {
+                            await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                         }
                         catch (Exception)
                         {
+                            await DisplayAlert("Alert", "Unable to connect to the network", "OK");
                         }
                         finally
                         {

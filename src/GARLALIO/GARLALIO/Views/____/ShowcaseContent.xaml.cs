@@ -139,6 +139,7 @@ namespace GARLALIO.Views.作品集頁
             if (!NetWorkService.HasNetwork)
             {
                 await DisplayAlert("Alert", "Unable to connect to the network", "OK");
+                Device.BeginInvokeOnMainThread(() => ((Image)sender).IsEnabled = true);
                 return;
             }
             try
@@ -269,12 +270,15 @@ namespace GARLALIO.Views.作品集頁
             }
             catch (HttpRequestException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (TaskCanceledException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
         }
     }

@@ -34,16 +34,28 @@ namespace GARLALIO.Views.作品集頁
         {
             base.OnAppearing();
 
-            using (var httpClient = new HttpClient())
+            try
             {
-                var httpResponseMessage = await httpClient.GetAsync($"{webApi.Address}/api/MoreComment?ShowcaseID={Commentdata.commentShowcaseID}&orderID={Commentdata.orderID}").ConfigureAwait(false);
-                httpResponseMessage.EnsureSuccessStatusCode();
-                var showcasecomment = await httpResponseMessage.Content.ReadAsStringAsync();
-                ReplyComments = JsonConvert.DeserializeObject<IEnumerable<Comments>>(showcasecomment).ToList();
-                Device.BeginInvokeOnMainThread(() =>
+                using (var httpClient = new HttpClient())
                 {
-                    CommentsList.ItemsSource = ReplyComments;
-                });
+                    var httpResponseMessage = await httpClient.GetAsync($"{webApi.Address}/api/MoreComment?ShowcaseID={Commentdata.commentShowcaseID}&orderID={Commentdata.orderID}").ConfigureAwait(false);
+                    httpResponseMessage.EnsureSuccessStatusCode();
+                    var showcasecomment = await httpResponseMessage.Content.ReadAsStringAsync();
+                    ReplyComments = JsonConvert.DeserializeObject<IEnumerable<Comments>>(showcasecomment).ToList();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        CommentsList.ItemsSource = ReplyComments;
+                    });
+                }
+            }
+            catch (HttpRequestException)
+            {
+            }
+            catch (TaskCanceledException)
+            {
+            }
+            catch (Exception)
+            {
             }
         }
 
@@ -91,12 +103,15 @@ namespace GARLALIO.Views.作品集頁
             }
             catch (HttpRequestException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (TaskCanceledException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception ex)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
         }
 
