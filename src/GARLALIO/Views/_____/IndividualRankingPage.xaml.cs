@@ -180,7 +180,7 @@ namespace GARLALIO.Views.個人排名頁
             WeekButton.TextColor = Color.White;
             flag = "y";
             await _viewModel.update(username, flag);
-            foreach (var item in _viewModel.LoginStay ?? new List<GARLALIO.預存models.LoginStayTime>())
+            foreach (var item in _viewModel.LoginStay)
             {
                 Time.Add(new ChartEntry(item.loginCounter) { Label = change1(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
                 Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change1(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
@@ -229,7 +229,7 @@ namespace GARLALIO.Views.個人排名頁
             WeekButton.TextColor = Color.White;
             flag = "m";
             await _viewModel.update(username, flag);
-            foreach (var item in _viewModel.LoginStay ?? new List<GARLALIO.預存models.LoginStayTime>())
+            foreach (var item in _viewModel.LoginStay)
             {
                 Time.Add(new ChartEntry(item.loginCounter) { Label = change3(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
                 Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change3(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
@@ -276,7 +276,7 @@ namespace GARLALIO.Views.個人排名頁
             WeekButton.TextColor = Color.Black;
             flag = "w";
             await _viewModel.update(username, flag);
-            foreach (var item in _viewModel.LoginStay ?? new List<GARLALIO.預存models.LoginStayTime>())
+            foreach (var item in _viewModel.LoginStay)
             {
                 Time.Add(new ChartEntry(item.loginCounter) { Label = change2(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
                 Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change2(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });

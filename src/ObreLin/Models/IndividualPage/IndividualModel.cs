@@ -70,7 +70,7 @@ namespace GARLALIO.Models
             get => loginStay;
             set => this.SetProperty(ref this.loginStay, value);
         }
-        private List<GARLALIO.預存models.LoginStayTime> loginStay;
+        private List<GARLALIO.預存models.LoginStayTime> loginStay = new List<GARLALIO.預存models.LoginStayTime>();
 
         public GARLALIO.預存models.IndividualSearch SearchPeopleData
         {
