@@ -18,19 +18,19 @@ namespace GARLALIO.Models
 
 
 
-        private bool isHelloVisible ;
-        public bool IsHelloVisible
+        private bool isDetailVisible ;
+        public bool IsDetailVisible
         {
-            get { return isHelloVisible; }
-            set { SetProperty(ref isHelloVisible, value); }
+            get { return isDetailVisible; }
+            set { SetProperty(ref isDetailVisible, value); }
 
         }
 
-        private string text1;
-        public string Text1
+        private string chevron;
+        public string Chevron
         {
-            get { return text1; }
-            set { SetProperty(ref text1, value); }
+            get { return chevron; }
+            set { SetProperty(ref chevron, value); }
         }
         
     }

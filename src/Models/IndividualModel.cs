@@ -147,15 +147,15 @@ namespace GARLALIO.Models
             }
             if (Data != null)
             {
-                Rankoption = Data.ConvertAll(PointFToTime).Take(100).ToList();
+                Rankoption = Data.ConvertAll(ToTimeRanking).Take(100).ToList();
             }
         }
 
-        public IndividualRanking PointFToTime(IndividualTable p)
+        public IndividualRanking ToTimeRanking(IndividualTable p)
         {
             return new IndividualRanking(p.username, p.firstname + " " + p.lastname, p.totalCount, Data.IndexOf(p) + 1);
         }
-        public IndividualRanking PointFToFrequency(IndividualTable p)
+        public IndividualRanking ToFrequencyRanking(IndividualTable p)
         {
             return new IndividualRanking(p.username, p.firstname + " " + p.lastname, p.totalduringCount, Data.IndexOf(p) + 1);
         }
@@ -202,13 +202,13 @@ namespace GARLALIO.Models
             if (time)
             {
                 Data = Data.OrderByDescending(p => p.totalCount).ThenByDescending(s => s.totalduringCount).ToList();
-                Rankoption = Data.ConvertAll(PointFToTime).Take(100).ToList();
+                Rankoption = Data.ConvertAll(ToTimeRanking).Take(100).ToList();
                 Time = SearchPeopleData?.loginCounter ?? 0;
             }
             else
             {
                 Data = Data.OrderByDescending(p => p.totalduringCount).ThenByDescending(s => s.totalCount).ToList();
-                Rankoption = Data.ConvertAll(PointFToFrequency).Take(100).ToList();
+                Rankoption = Data.ConvertAll(ToFrequencyRanking).Take(100).ToList();
                 Time = SearchPeopleData?.loginDurationTotal ?? 0;
             }
 

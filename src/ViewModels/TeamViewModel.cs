@@ -70,7 +70,7 @@ namespace GARLALIO.ViewModels
                     current++;
                 }
                 TeamRanking[i].id = current;//名次
-                TeamRanking[i].Text1 = "\uF142";
+                TeamRanking[i].Chevron = Views.隊伍排名頁.RankPage.ChevronRight;
                 TeamRanking[i].Title = "Loading..."; //未載入
             }
         }

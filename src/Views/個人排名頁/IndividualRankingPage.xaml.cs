@@ -105,11 +105,6 @@ namespace GARLALIO.Views.個人排名頁
                 width = Width;
                 chartView.WidthRequest = width * 0.9;
             }
-
-            if (propertyName == nameof(Height))
-            {
-                var height = Height;
-            }
         }
         private void Button_Clicked(object sender, EventArgs e) => Shell.Current.FlyoutIsPresented = true;
 
@@ -182,8 +177,8 @@ namespace GARLALIO.Views.個人排名頁
             await _viewModel.update(username, flag);
             foreach (var item in _viewModel.LoginStay)
             {
-                Time.Add(new ChartEntry(item.loginCounter) { Label = change1(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
-                Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change1(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
+                Time.Add(new ChartEntry(item.loginCounter) { Label = YearLabel(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
+                Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = YearLabel(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
 
 
             }
@@ -231,8 +226,8 @@ namespace GARLALIO.Views.個人排名頁
             await _viewModel.update(username, flag);
             foreach (var item in _viewModel.LoginStay)
             {
-                Time.Add(new ChartEntry(item.loginCounter) { Label = change3(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
-                Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change3(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
+                Time.Add(new ChartEntry(item.loginCounter) { Label = MonthLabel(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
+                Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = MonthLabel(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
 
             }
             if (TimeText.Text == "Time")
@@ -278,8 +273,8 @@ namespace GARLALIO.Views.個人排名頁
             await _viewModel.update(username, flag);
             foreach (var item in _viewModel.LoginStay)
             {
-                Time.Add(new ChartEntry(item.loginCounter) { Label = change2(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
-                Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = change2(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
+                Time.Add(new ChartEntry(item.loginCounter) { Label = WeekLabel(item.loginDateCalendar), ValueLabel = item.loginCounter.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
+                Frequency.Add(new ChartEntry(item.loginDurationTotal) { Label = WeekLabel(item.loginDateCalendar), ValueLabel = item.loginDurationTotal.ToString(), Color = SKColor.Parse("#ffffff"), TextColor = SKColor.Parse("#ffffff") });
 
             }
             if (TimeText.Text == "Time")
@@ -350,17 +345,17 @@ namespace GARLALIO.Views.個人排名頁
             string[] date1 = date.Split('-');
             return monthName[int.Parse(date1[1]) - 1];
         }
-        private string change1(string date)
+        private string YearLabel(string date)
         {
             string[] date1 = date.Split('-');
             return monthName[int.Parse(date1[1]) - 1];
         }
-        internal static string change3(string date)
+        internal static string MonthLabel(string date)
         {
             string[] date1 = date.Split('-');
             return date1[1] + "/" + date1[2];
         }
-        internal static string change2(string date)
+        internal static string WeekLabel(string date)
         {
             string[] date1 = date.Split('-');
             return date1[1] + "/" + date1[2];

@@ -46,8 +46,8 @@ namespace GARLALIO.Views.隊伍排名頁
         async void ChooseCourse_Clicked(object sender, EventArgs e)
         {
             ChooseCourse choosecourse = new ChooseCourse();
-            StackLayout x = (StackLayout)sender;
-            Label CourseChoose = (Label)x.Children[0];
+            StackLayout stack = (StackLayout)sender;
+            Label CourseChoose = (Label)stack.Children[0];
             Coursename = CourseChoose.Text;
             if (CourseChoose.ClassId != "")
             {
@@ -105,24 +105,24 @@ namespace GARLALIO.Views.隊伍排名頁
             }
             else
             {
-                StackLayout a = (StackLayout)sender;
-                var id = a.ClassId;
+                StackLayout stack = (StackLayout)sender;
+                var id = stack.ClassId;
                 _viewModel.LoadData(Int32.Parse(id), Courseid);
                 TeamModel select = _viewModel.TeamRanking.SingleOrDefault(p => p.teamID == Int32.Parse(id));
                 Teamranklistview.ScrollTo(select, ScrollToPosition.MakeVisible, false);
-                if (select.IsHelloVisible != true)
+                if (select.IsDetailVisible != true)
                 {
-                    _viewModel.TeamRanking.ForEach(p => p.IsHelloVisible = false);
-                    _viewModel.TeamRanking.ForEach(p => p.Text1 = ChevronRight);
+                    _viewModel.TeamRanking.ForEach(p => p.IsDetailVisible = false);
+                    _viewModel.TeamRanking.ForEach(p => p.Chevron = ChevronRight);
                     Teamranklistview.HasUnevenRows = false;
-                    select.IsHelloVisible = true;
-                    select.Text1 = ChevronDown;
-                    Teamranklistview.HasUnevenRows = Teamranklistview.HasUnevenRows | select.IsHelloVisible;
+                    select.IsDetailVisible = true;
+                    select.Chevron = ChevronDown;
+                    Teamranklistview.HasUnevenRows = Teamranklistview.HasUnevenRows | select.IsDetailVisible;
                 }
                 else
                 {
-                    select.IsHelloVisible = false;
-                    select.Text1 = ChevronRight;
+                    select.IsDetailVisible = false;
+                    select.Chevron = ChevronRight;
                     Teamranklistview.HasUnevenRows = false;
                 }
             }
