@@ -27,10 +27,10 @@ namespace GARLALIO.Views.作品集頁
 			ProjectID = projectID;
 			TeamID = teamID;
 			this.showcases = showCases;
-			List<Showcase2> list = showcases.ConvertAll(new Converter<showcase, Showcase2>(PointFToPoint));
-			TeamShowcases = list.OrderBy((Showcase2 p) => p.weekID).ToList();
+			List<Showcase2> list = showcases.ConvertAll(ToShowcase2);
+			TeamShowcases = list.OrderBy(p => p.weekID).ToList();
 		}
-		public static Showcase2 PointFToPoint(showcase p)
+		public static Showcase2 ToShowcase2(showcase p)
 		{
 			return new Showcase2(p.countryName, p.hwTitle, p.weekID, p.homeworkName, p.fileAddr, p.rubricTotalScore, p.viewCount, p.rubricSubmitCount, p.homeworkUploadTime, p.projectID, p.teamID, p.teamCaptain, p.COCPoint, p.homeworkID, p.projectName, p.showcaseCommentCount, p.showcaseid, p.teamName);
 		}
@@ -39,7 +39,7 @@ namespace GARLALIO.Views.作品集頁
 			base.OnPropertyChanged(propertyName);
 			if (propertyName == "Width")
 			{
-				double width = base.Width;
+				double width = Width;
 				ImageFrame.WidthRequest = width * 0.8;
 				NoUseStack.WidthRequest = width * 0.3;
 			}
@@ -49,13 +49,10 @@ namespace GARLALIO.Views.作品集頁
 			base.OnAppearing();
 			if (!fileAddrResolved)
 			{
-				TeamShowcases.ForEach(delegate (Showcase2 p)
-				{
-					p.fileAddr = th(p.fileAddr);
-				});
+				TeamShowcases.ForEach(p => p.fileAddr = GetThumbnailAddress(p.fileAddr));
 				fileAddrResolved = true;
 			}
-			Device.BeginInvokeOnMainThread(delegate
+			Device.BeginInvokeOnMainThread(() =>
 			{
 				WorkListView.ItemsSource = TeamShowcases;
 			});
@@ -78,27 +75,27 @@ namespace GARLALIO.Views.作品集頁
 			catch (Exception)
 			{
 			}
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
+			int totalView = 0;
+			int totalStarScore = 0;
+			int totalComment = 0;
+			int totalStar = 0;
 			if (TeamShowcases.Count() != 0)
 			{
 				foreach (Showcase2 teamShowcase in TeamShowcases)
 				{
-					num += teamShowcase.viewCount;
-					num2 += teamShowcase.rubricTotalScore;
-					num3 += teamShowcase.showcaseCommentCount;
-					num4 += teamShowcase.rubricSubmitCount;
+					totalView += teamShowcase.viewCount;
+					totalStarScore += teamShowcase.rubricTotalScore;
+					totalComment += teamShowcase.showcaseCommentCount;
+					totalStar += teamShowcase.rubricSubmitCount;
 				}
 				if (TeamData != null)
 				{
-					TeamData.TotalView = num;
-					TeamData.TotalStar = num4;
-					TeamData.TotalComment = num3;
-					TeamData.starScore = num2 / TeamShowcases.Count();
+					TeamData.TotalView = totalView;
+					TeamData.TotalStar = totalStar;
+					TeamData.TotalComment = totalComment;
+					TeamData.starScore = totalStarScore / TeamShowcases.Count();
 				}
-				Device.BeginInvokeOnMainThread(delegate
+				Device.BeginInvokeOnMainThread(() =>
 				{
 					nodata.IsVisible = false;
 					WorkListView.IsVisible = true;
@@ -106,42 +103,42 @@ namespace GARLALIO.Views.作品集頁
 			}
 			else
 			{
-				Device.BeginInvokeOnMainThread(delegate
+				Device.BeginInvokeOnMainThread(() =>
 				{
 					nodata.IsVisible = true;
 					WorkListView.IsVisible = false;
 				});
 			}
 
-			Device.BeginInvokeOnMainThread(delegate
+			Device.BeginInvokeOnMainThread(() =>
 			{
 				Teamfile.BindingContext = TeamData;
 			});
 		}
 		private async void CloseVideo_Clicked(object sender, EventArgs e)
 		{
-			await base.Navigation.PopAsync();
+			await Navigation.PopAsync();
 		}
 		private async void ViewCell_Tapped(object sender, EventArgs e)
 		{
 			WorkListView.IsEnabled = false;
 			int showcaseid = Convert.ToInt32(((ViewCell)sender).ClassId);
-			showcase showcase = showcases.Where((showcase p) => p.showcaseid == showcaseid).ToList()[0];
+			showcase showcase = showcases.Where(p => p.showcaseid == showcaseid).ToList()[0];
 			if (showcase != null)
 			{
-				await base.Navigation.PushAsync(new ShowcaseContent(showcase));
+				await Navigation.PushAsync(new ShowcaseContent(showcase));
 				WorkListView.IsEnabled = true;
 			}
 		}
-		internal static string th(string file)
+		internal static string GetThumbnailAddress(string file)
 		{
 			if (file.Split('.').LastOrDefault() == "png" || file.Split('.').LastOrDefault() == "jpg" || file.Split('.').LastOrDefault() == "gif" || file.Split('.').LastOrDefault() == "jpeg" || file.Split('.').LastOrDefault() == "JPG" || file.Split('.').LastOrDefault() == "PNG" || file.Split('.').LastOrDefault() == "GIF" || file.Split('.').LastOrDefault() == "JPEG")
 			{
-				string[] array = file.Split('.');
-				return "http://media.example/hw/" + array[0] + "_small.jpg";
+				string[] parts = file.Split('.');
+				return "http://media.example/hw/" + parts[0] + "_small.jpg";
 			}
-			string[] array2 = file.Split('.');
-			return "http://media.example/hw/" + array2[0] + ".jpg";
+			string[] parts2 = file.Split('.');
+			return "http://media.example/hw/" + parts2[0] + ".jpg";
 		}
 	}
 }

@@ -91,8 +91,8 @@ namespace GARLALIO.Views.作品集頁
                         ReplyComments = JsonConvert.DeserializeObject<IEnumerable<Comments>>(showcasecomment).ToList();
 
                         //推播給指定貼文的留言者
-                        var Httpapi = await httpClient.GetAsync($"{webApi.Address}/api/Notice_insert?type=3&sender={fullname}&receiver={Commentdata.username}&showcaseid={Showcases.showcaseid}&projectid={Showcases.projectID}").ConfigureAwait(false);
-                        Httpapi.EnsureSuccessStatusCode();
+                        var noticeResponse = await httpClient.GetAsync($"{webApi.Address}/api/Notice_insert?type=3&sender={fullname}&receiver={Commentdata.username}&showcaseid={Showcases.showcaseid}&projectid={Showcases.projectID}").ConfigureAwait(false);
+                        noticeResponse.EnsureSuccessStatusCode();
                     }
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -118,11 +118,11 @@ namespace GARLALIO.Views.作品集頁
         private async void OnListViewItemSelected(object sender, SelectedItemChangedEventArgs args) //即將轉移到再下一則的同個留言
         {
             CommentsList.IsEnabled = false;
-            var listview = args.SelectedItem as Comments;
-            if (listview != null)
+            var comment = args.SelectedItem as Comments;
+            if (comment != null)
             {
                 CommentsList.SelectedItem = null;
-                await Navigation.PushAsync(new SecondComment(listview, Showcases));
+                await Navigation.PushAsync(new SecondComment(comment, Showcases));
                 CommentsList.IsEnabled = true;
             }
         }

@@ -147,8 +147,8 @@ namespace GARLALIO.Views.作品集頁
                 //找出每個選項裡的CheckBox
                 foreach (var item in stackLayout.Children)
                 {
-                    var groups = ((item as StackLayout).Children.FirstOrDefault(p => p is Grid) as Grid).Children.FirstOrDefault(p => p is CheckBox) as CheckBox;
-                    checkboxgroup.Add(groups);
+                    var checkBox = ((item as StackLayout).Children.FirstOrDefault(p => p is Grid) as Grid).Children.FirstOrDefault(p => p is CheckBox) as CheckBox;
+                    checkboxgroup.Add(checkBox);
                 }
                 return checkboxgroup;
             }

@@ -63,9 +63,9 @@ namespace GARLALIO.Views.作品集頁
             {
                 using (HttpClient client = new HttpClient())
                 {
-                    String Content = input.Text;
+                    String text = input.Text;
                     input.Text = null;
-                    HttpResponseMessage response = await client.GetAsync($"{webApi.Address}/api/ReplyComment?username=" + username + "&commentShowcaseID=" + Commentdata.commentShowcaseID + "&commentType=" + 3 + "&commentContent=" + Uri.EscapeDataString(Content ?? "") + "&commentReplyID=" + Commentdata.orderID + "&commentBelowID=" + Commentdata.commentReplyID).ConfigureAwait(false);
+                    HttpResponseMessage response = await client.GetAsync($"{webApi.Address}/api/ReplyComment?username=" + username + "&commentShowcaseID=" + Commentdata.commentShowcaseID + "&commentType=" + 3 + "&commentContent=" + Uri.EscapeDataString(text ?? "") + "&commentReplyID=" + Commentdata.orderID + "&commentBelowID=" + Commentdata.commentReplyID).ConfigureAwait(false);
                     response.EnsureSuccessStatusCode();
                     var isSuccess = await response.Content.ReadAsStringAsync();
                     var value = JsonConvert.DeserializeObject<String>(isSuccess);

@@ -160,14 +160,14 @@ namespace GARLALIO.Views.作品集頁
                     HttpResponseMessage responsecheck = await httpClient.GetAsync(string.Format("{0}/api/HasRubric?rubricProjectID={1}&rubricWeek={2}", webApi.Address, Showcase.projectID, week())).ConfigureAwait(false);
                     responsecheck.EnsureSuccessStatusCode();
                     string resultcheck = await responsecheck.Content.ReadAsStringAsync();
-                    bool json = JsonConvert.DeserializeObject<bool>(resultcheck);
-                    if (json == true)
+                    bool hasRubric = JsonConvert.DeserializeObject<bool>(resultcheck);
+                    if (hasRubric == true)
                     {
                         HttpResponseMessage response = await httpClient.GetAsync(string.Format("{0}/api/RubricCheck?rubricShowcaseId={1}&username={2}", webApi.Address, Showcase.showcaseid, username)).ConfigureAwait(false);
                         response.EnsureSuccessStatusCode();
                         string result = await response.Content.ReadAsStringAsync();
-                        string json2 = JsonConvert.DeserializeObject<string>(result);
-                        if (json2 == "NoData")
+                        string rubricCheck = JsonConvert.DeserializeObject<string>(result);
+                        if (rubricCheck == "NoData")
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {

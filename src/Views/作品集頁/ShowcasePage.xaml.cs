@@ -32,12 +32,12 @@ namespace GARLALIO.Views.作品集頁
                     var response = await httpClient.GetAsync(string.Format("{0}/api/WorkPage?projectID={1}", webApi.Address, CourseId)).ConfigureAwait(false);
 
                     response.EnsureSuccessStatusCode();
-                    var RepositoriesJson = await response.Content.ReadAsStringAsync();
-                    var data = JsonConvert.DeserializeObject<IEnumerable<showcase>>(RepositoriesJson);
+                    var json = await response.Content.ReadAsStringAsync();
+                    var data = JsonConvert.DeserializeObject<IEnumerable<showcase>>(json);
                     ShowCases = data.ToList();
                     ShowCasesJPG = ShowCases;
                     ShowCasesJPG.ForEach(p => p.fileAddr = GetThumbnailAddress(p.fileAddr));
-                    ShowCases = JsonConvert.DeserializeObject<IEnumerable<showcase>>(RepositoriesJson).ToList();
+                    ShowCases = JsonConvert.DeserializeObject<IEnumerable<showcase>>(json).ToList();
 
                     if (CurrentOption == 13)
                     {
@@ -161,10 +161,6 @@ namespace GARLALIO.Views.作品集頁
             {
                 var width = Width;
                 NoUseStack.WidthRequest = width * 0.3;
-            }
-            if (propertyName == "Height")
-            {
-                var height = Height;
             }
         }
 
@@ -368,8 +364,8 @@ namespace GARLALIO.Views.作品集頁
         {
             if (NetWorkService.HasNetwork)
             {
-                var stack = (Button)sender;
-                int choose = int.Parse(stack.ClassId);
+                var button = (Button)sender;
+                int choose = int.Parse(button.ClassId);
                 if (choose < 13)
                 {
                     CurrentOption = choose;

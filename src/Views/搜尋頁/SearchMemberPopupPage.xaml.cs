@@ -46,10 +46,6 @@ namespace GARLALIO.Views.搜尋頁
 				var width = Width;
 				DetailStack.WidthRequest = width * 0.6;
 			}
-			if(propertyName == nameof(Height))
-			{
-				var height = Height;
-			}
 		}
 
 		private async void ChooseCourseClose_Clicked(object sender, EventArgs e)

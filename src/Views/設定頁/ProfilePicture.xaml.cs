@@ -38,8 +38,8 @@ namespace GARLALIO.Views.設定頁
 
         private void ChooseProfilePicture_Clicked(object sender, EventArgs e)
         {
-            var bla = (StackLayout)sender;
-            stackid = bla.ClassId;
+            var stack = (StackLayout)sender;
+            stackid = stack.ClassId;
             var id = int.Parse(stackid);
             Current = id;
             ClassicPictures.ForEach(p => { p.Color = "Gray"; });
@@ -48,7 +48,7 @@ namespace GARLALIO.Views.設定頁
 
             var first = ClassicPictures.SingleOrDefault(p => p.Id == id);
             var second = FantasyPicture.SingleOrDefault(p => p.Id == id);
-            var g = MonkeyPicture.SingleOrDefault(p => p.Id == id);
+            var third = MonkeyPicture.SingleOrDefault(p => p.Id == id);
 
             if (first != null)
                 first.Color = "Red";
@@ -56,8 +56,8 @@ namespace GARLALIO.Views.設定頁
             if (second != null)
                 second.Color = "Red";
 
-            if (g != null)
-                g.Color = "Red";
+            if (third != null)
+                third.Color = "Red";
 
             if (stackid != null) 
             {

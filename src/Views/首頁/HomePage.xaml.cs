@@ -58,7 +58,6 @@ namespace GARLALIO.Views.首頁
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            NetWorkService network = new NetWorkService();
             if (NetWorkService.HasNetwork)
             {
                 #region 取得使用者資料
@@ -73,10 +72,10 @@ namespace GARLALIO.Views.首頁
                         var content = await response.Content.ReadAsStringAsync();
                         userDetail = JsonConvert.DeserializeObject<UserDetail>(content);
                         userDetail.fullname = userDetail.firstname + " " + userDetail.lastname;
-                        int? projectpiont = userDetail.projectID == null ? 0 : userDetail.projectID;
+                        int? projectid = userDetail.projectID == null ? 0 : userDetail.projectID;
 
                         //取得公告資料
-                        var response1 = await httpClient.GetAsync(String.Format("{0}/api/Notice?username={1}&fullname={2}&projectid={3}&teamid={4}", webApi.Address, userDetail.username , userDetail.fullname, projectpiont, userDetail.Teamid));
+                        var response1 = await httpClient.GetAsync(String.Format("{0}/api/Notice?username={1}&fullname={2}&projectid={3}&teamid={4}", webApi.Address, userDetail.username , userDetail.fullname, projectid, userDetail.Teamid));
                         response1.EnsureSuccessStatusCode();
                         var response1Data = await response1.Content.ReadAsStringAsync();
                         var data1 = JsonConvert.DeserializeObject<IEnumerable<Notification>>(response1Data);
@@ -247,23 +246,23 @@ namespace GARLALIO.Views.首頁
             record(Int32.Parse(button.ClassId));
             if (button.ClassId=="1")
             {
-                var profilePage = new GARLALIO.Views.首頁.Energycoursedetail();
-                await Navigation.PushAsync(profilePage);
+                var coursePage = new GARLALIO.Views.首頁.Energycoursedetail();
+                await Navigation.PushAsync(coursePage);
             }
             if (button.ClassId == "2")
             {
-                var profilePage = new GARLALIO.Views.首頁.Environmentcoursedetail();
-                await Navigation.PushAsync(profilePage);
+                var coursePage = new GARLALIO.Views.首頁.Environmentcoursedetail();
+                await Navigation.PushAsync(coursePage);
             }
             if (button.ClassId == "3")
             {
-                var profilePage = new GARLALIO.Views.首頁.Savorcoursedetail();
-                await Navigation.PushAsync(profilePage);
+                var coursePage = new GARLALIO.Views.首頁.Savorcoursedetail();
+                await Navigation.PushAsync(coursePage);
             }
             if (button.ClassId == "4")
             {
-                var profilePage = new GARLALIO.Views.首頁.Takecoursedetail();
-                await Navigation.PushAsync(profilePage);
+                var coursePage = new GARLALIO.Views.首頁.Takecoursedetail();
+                await Navigation.PushAsync(coursePage);
             }
 
 

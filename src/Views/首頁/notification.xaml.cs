@@ -43,25 +43,12 @@ namespace GARLALIO.Views.首頁
                     p.isnew = false;
                 }
             });
-            notice.ForEach(p => (p.content, p.contentTitle, p.classid) = ki(p.type, p.sender, p.projectid, p.showcaseid));
+            notice.ForEach(p => (p.content, p.contentTitle, p.classid) = DescribeNotice(p.type, p.sender, p.projectid, p.showcaseid));
             listview.ItemsSource = notice;
 
             if (notice.Count() != 0)
             {
                 NoticeServer.Init(notice.FirstOrDefault().id.ToString());
-            }
-        }
-
-        protected override void OnPropertyChanged(string propertyName = null)
-        {
-            base.OnPropertyChanged(propertyName);
-            if (propertyName == "Width")
-            {
-                double num = Width;
-            }
-            if (propertyName == "Height")
-            {
-                double num = Height;
             }
         }
 
@@ -80,12 +67,12 @@ namespace GARLALIO.Views.首頁
                         var apiResponse = await response.Content.ReadAsStringAsync();
                         var context = JsonConvert.DeserializeObject<IEnumerable<showcase>>(apiResponse);
                         var contextlist = context.ToList();
-                        var Bechoose = contextlist.SingleOrDefault(p => p.showcaseid == int.Parse(Values[1]));
-                        if (Bechoose != null)
+                        var chosen = contextlist.SingleOrDefault(p => p.showcaseid == int.Parse(Values[1]));
+                        if (chosen != null)
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                Navigation.PushAsync(new ShowcaseContent(Bechoose));
+                                Navigation.PushAsync(new ShowcaseContent(chosen));
                                 listview.IsEnabled = true;
                             });
 
@@ -114,7 +101,7 @@ namespace GARLALIO.Views.首頁
             }
         }
 
-        internal static (string content, string contentTitle, string classid) ki(int type, string sender, int projectid, int showcaseid)
+        internal static (string content, string contentTitle, string classid) DescribeNotice(int type, string sender, int projectid, int showcaseid)
         {
             if (type == 1)
             {
