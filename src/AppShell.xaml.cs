@@ -47,7 +47,7 @@ namespace GARLALIO
                 }
             }
             計時器.Timer2.Init(false);
-            new AccountService().loginout();
+            new AccountService().Logout();
             Application.Current.MainPage = new LoginPage();
         }
     }

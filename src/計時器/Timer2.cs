@@ -7,7 +7,7 @@ namespace GARLALIO.計時器
 {
     public class Timer2
     {
-        static bool values;
+        static bool keepRunning;
         public static void Start()
         {
             Device.StartTimer(TimeSpan.FromSeconds(35), () =>
@@ -43,7 +43,7 @@ namespace GARLALIO.計時器
                     }
                 });
 
-                return values;
+                return keepRunning;
             });
         }
 
@@ -53,7 +53,7 @@ namespace GARLALIO.計時器
         /// <param name="value"></param>
         public static void Init(bool value)
         {
-            values = value;
+            keepRunning = value;
         }
     }
 }

@@ -39,7 +39,7 @@ namespace GARLALIO.Views.登入頁
             Current = username;
         }
 
-        public void loginout()
+        public void Logout()
         {
             Preferences.Clear();
             current = null;

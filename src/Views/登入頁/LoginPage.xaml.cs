@@ -74,8 +74,8 @@ namespace GARLALIO.Views.登入頁
                                 var responseMessage = await httpclient.PostAsync(webApi.Address + $"/api/Userinfo", content);
                                 responseMessage.EnsureSuccessStatusCode();
                                 var message = await responseMessage.Content.ReadAsStringAsync();
-                                var returnMassage = JsonConvert.DeserializeObject<string>(message);                                
-                                if (returnMassage == "login")
+                                var returnMessage = JsonConvert.DeserializeObject<string>(message);                                
+                                if (returnMessage == "login")
                                 {
                                     var loginTimeRes = await httpclient.GetAsync(webApi.Address+$"/api/LoginTime?username={Uri.EscapeDataString(account.username)}&type={1}");
                                     loginTimeRes.EnsureSuccessStatusCode();
@@ -88,11 +88,11 @@ namespace GARLALIO.Views.登入頁
                                         Application.Current.MainPage = new AppShell();   
                                     });
                                 }
-                                else if (returnMassage == "nonexist")
+                                else if (returnMessage == "nonexist")
                                 {                                  
                                     await DisplayAlert("You are Unable to Access 《IXVIBEX Cyber Academy》", "The account doesn't exist or the password is wrong."  , "OK");
                                 }
-                                else if (returnMassage == "unrelated")
+                                else if (returnMessage == "unrelated")
                                 {
                                    await DisplayAlert("You are Unable to Access 《IXVIBEX Cyber Academy》", "The Username or ID you enter does not exist in 《IXVIBEX Cyber Academy》!  If you does not have an account yet, please sign up to register one!", "OK");
                                 }
@@ -100,7 +100,7 @@ namespace GARLALIO.Views.登入頁
                                 {
                                     var loginTimeRes = await httpclient.GetAsync(webApi.Address+$"/api/LoginTime?username={Uri.EscapeDataString(account.username)}&type={1}");
                                     loginTimeRes.EnsureSuccessStatusCode();
-                                    AccountService.Init(returnMassage);
+                                    AccountService.Init(returnMessage);
                                     NoticeServer.Init("0");
                                     Timer2.Init(true);
                                     Timer2.Start();
