@@ -7,7 +7,7 @@ namespace GARLALIO.Tests
     public class HomeTests
     {
         [Fact]
-        public void J4_HomeShowsTheMemberAndTheCourses_AndMarksTheBellForNewNotices()
+        public void HomeShowsTheMemberAndTheCourses_AndMarksTheBellForNewNotices()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -23,7 +23,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J4_TheBell_IsMarkedOnlyWhileANoticeIsNewerThanTheLastSeen()
+        public void TheBell_IsMarkedOnlyWhileANoticeIsNewerThanTheLastSeen()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -42,7 +42,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J5_EachCourse_OpensItsDetailAndLearningTasks_EnergyAlsoItsTools()
+        public void EachCourse_OpensItsDetailAndLearningTasks_EnergyAlsoItsTools()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -71,7 +71,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J6_Notifications_ReadPerType_MarkNewOnes_AndOpenTheirShowcase()
+        public void Notifications_ReadPerType_MarkNewOnes_AndOpenTheirShowcase()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -101,7 +101,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J6_AfterHomeFailedToLoad_TheBellOpensAnEmptyList()
+        public void AfterHomeFailedToLoad_TheBellOpensAnEmptyList()
         {
             using (var phone = Phone.Start(remembered: "amy_chen", api: "http://127.0.0.1:9"))
             {
@@ -111,7 +111,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J16_GoToLorrolio_OpensTheBrowser()
+        public void GoToLorrolio_OpensTheBrowser()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -123,7 +123,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J16_Logout_RecordsIt_ForgetsTheAccount_AndShowsTheLoginScreen()
+        public void Logout_RecordsIt_ForgetsTheAccount_AndShowsTheLoginScreen()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -138,7 +138,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J16_AfterLogout_AnotherMemberLogsInUnderTheirOwnName()
+        public void AfterLogout_AnotherMemberLogsInUnderTheirOwnName()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -156,7 +156,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J17_StayTime_IsSentEvery35sWhileLoggedIn_AndStopsAfterLogout()
+        public void StayTime_IsSentEvery35sWhileLoggedIn_AndStopsAfterLogout()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -175,7 +175,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J18_TheMenuButtonOfEachTab_OpensTheFlyout()
+        public void TheMenuButtonOfEachTab_OpensTheFlyout()
         {
             using (var phone = Phone.LoggedIn())
             {

@@ -6,7 +6,7 @@ namespace GARLALIO.Tests
     public class LoginTests
     {
         [Fact]
-        public void J2_LogInByUsername_RecordsTheLoginAndRemembersTheAccount()
+        public void LogInByUsername_RecordsTheLoginAndRemembersTheAccount()
         {
             using (var phone = Phone.Start())
             {
@@ -21,7 +21,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J2_LogInByEmail_TheServerAnswersTheUsername()
+        public void LogInByEmail_TheServerAnswersTheUsername()
         {
             using (var phone = Phone.Start())
             {
@@ -35,7 +35,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J2_RefusedLogins_SayWhyAndStayOnTheLoginPage()
+        public void RefusedLogins_SayWhyAndStayOnTheLoginPage()
         {
             using (var phone = Phone.Start())
             {
@@ -60,7 +60,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J2_WithTheApiUnreachable_TheLoginPageStaysUsable()
+        public void WithTheApiUnreachable_TheLoginPageStaysUsable()
         {
             using (var phone = Phone.Start(api: "http://127.0.0.1:9"))
             {
@@ -74,7 +74,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J3_ForgetPasswordOrSignUp_OpensTheAcademyPageOnlyOnYes()
+        public void ForgetPasswordOrSignUp_OpensTheAcademyPageOnlyOnYes()
         {
             using (var phone = Phone.Start())
             {

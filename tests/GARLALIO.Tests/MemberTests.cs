@@ -5,7 +5,7 @@ namespace GARLALIO.Tests
     public class MemberTests
     {
         [Fact]
-        public void J13_SearchMembers_FindsKeepsHistory_AndOpensAMember()
+        public void SearchMembers_FindsKeepsHistory_AndOpensAMember()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -41,7 +41,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J14_APickedProfilePicture_TurnsRed_IsSent_AndShowsOnHome()
+        public void APickedProfilePicture_TurnsRed_IsSent_AndShowsOnHome()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -63,7 +63,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J15_ContactUs_Opens()
+        public void ContactUs_Opens()
         {
             using (var phone = Phone.LoggedIn())
             {

@@ -14,7 +14,7 @@ namespace GARLALIO.Tests
         static string After(string screen, string label) => screen.Split('\n').SkipWhile(l => l != label).Skip(1).First();
 
         [Fact]
-        public void J7_TeamRanking_OrdersByPoints_SharesEqualRanks_AndExpandsATeamsWeek()
+        public void TeamRanking_OrdersByPoints_SharesEqualRanks_AndExpandsATeamsWeek()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -39,7 +39,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J7_CourseSelection_SwitchesTheCourse_AndClosingWithoutAChoiceEmptiesIt()
+        public void CourseSelection_SwitchesTheCourse_AndClosingWithoutAChoiceEmptiesIt()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -60,7 +60,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J7_J8_WithTheApiFailing_TheRankingTabsStayUp()
+        public void WithTheApiFailing_TheRankingTabsStayUp()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -74,7 +74,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J8_IndividualRanking_ShowsOwnRankChartsAndList_TimeAndFrequencyResort()
+        public void IndividualRanking_ShowsOwnRankChartsAndList_TimeAndFrequencyResort()
         {
             using (var phone = Phone.LoggedIn("carla_gomez", "carla2024"))
             {
@@ -108,7 +108,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J8_Search_NeedsThreeCharacters_OffersMatches_AndShowsTheChosenMember()
+        public void IndividualRankingSearch_NeedsThreeCharacters_OffersMatches_AndShowsTheChosenMember()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -139,7 +139,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J8_ARow_OpensTheMemberPopup()
+        public void AnIndividualRankingRow_OpensTheMemberPopup()
         {
             using (var phone = Phone.LoggedIn())
             {

@@ -19,7 +19,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J9_Showcases_NewHotWeekAndTeam_OfTheChosenCourse()
+        public void Showcases_NewHotWeekAndTeam_OfTheChosenCourse()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -48,7 +48,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J9_AnotherCourse_IsUnlocked_AndACourseWithoutWorksSaysSo()
+        public void AnotherCourse_IsUnlocked_AndACourseWithoutWorksSaysSo()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -60,7 +60,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J10_Comments_PostAndReplyAtEachLevel_AndNotify()
+        public void Comments_PostAndReplyAtEachLevel_AndNotify()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -94,7 +94,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J10_WithTheApiFailing_TheCommentPagesStayUp_AndAFailedPostSaysSo()
+        public void WithTheApiFailing_TheCommentPagesStayUp_AndAFailedPostSaysSo()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -119,7 +119,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J11_TheArtifact_OpensAsPhotoVideoOrInTheBrowser()
+        public void TheArtifact_OpensAsPhotoVideoOrInTheBrowser()
         {
             var portrait = 0;
             MessagingCenter.Subscribe<VideoPlay>(this, "ToPortrait", page => portrait++);
@@ -152,7 +152,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J12_ARubricWeek_IsScoredQuestionByQuestion_Once()
+        public void ARubricWeek_IsScoredQuestionByQuestion_Once()
         {
             using (var phone = Phone.LoggedIn())
             {
@@ -194,7 +194,7 @@ namespace GARLALIO.Tests
         }
 
         [Fact]
-        public void J12_OtherWeeks_AreScoredOnFivePoints_Once()
+        public void OtherWeeks_AreScoredOnFivePoints_Once()
         {
             using (var phone = Phone.LoggedIn())
             {

@@ -5,7 +5,7 @@ namespace GARLALIO.Tests
     public class StartTests
     {
         [Fact]
-        public void J1_LoginScreenOpens_OrHomeWithARememberedAccount()
+        public void LoginScreenOpens_OrHomeWithARememberedAccount()
         {
             using (var phone = Phone.Start())
             {
