@@ -183,7 +183,7 @@ namespace GARLALIO.Views.作品集頁
                 new Models.option{optionID=11,optionName="Week11"},
                 new Models.option{optionID=12,optionName="Week12"}
                 };
-                listview2.ItemsSource = Options;
+                OptionListView.ItemsSource = Options;
                 if (option.IsVisible)
                 {
                     option.IsVisible = false;
@@ -217,7 +217,7 @@ namespace GARLALIO.Views.作品集頁
                         };
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            listview2.ItemsSource = Options;
+                            OptionListView.ItemsSource = Options;
                         });
                     }
                 }

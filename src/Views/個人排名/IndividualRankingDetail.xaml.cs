@@ -10,10 +10,10 @@ namespace GARLALIO.Views.個人排名
         public IndividualRankingDetail(String namelabel, String teamlabel, String countrylabel, String schoollabel)
         {
             InitializeComponent();
-            Label1.Text = namelabel;
-            Label2.Text = teamlabel;
-            Label3.Text = countrylabel;
-            Label4.Text = schoollabel;
+            NameLabel.Text = namelabel;
+            TeamLabel.Text = teamlabel;
+            CountryLabel.Text = countrylabel;
+            SchoolLabel.Text = schoollabel;
         }
 
 
