@@ -10,7 +10,7 @@ namespace GARLALIO.Views.登入頁
             {
                 if (fullname == null)
                 {
-                    fullname = Preferences.Get("Fullname", null);;
+                    fullname = Preferences.Get("Fullname", null);
                 }
                 return fullname;
             }

@@ -27,8 +27,7 @@ namespace GARLALIO.Views.作品集頁
 			ProjectID = projectID;
 			TeamID = teamID;
 			this.showcases = showCases;
-			List<Showcase2> list = showcases.ConvertAll(ToShowcase2);
-			TeamShowcases = list.OrderBy(p => p.weekID).ToList();
+			TeamShowcases = showcases.ConvertAll(ToShowcase2).OrderBy(p => p.weekID).ToList();
 		}
 		public static Showcase2 ToShowcase2(showcase p)
 		{
@@ -39,9 +38,8 @@ namespace GARLALIO.Views.作品集頁
 			base.OnPropertyChanged(propertyName);
 			if (propertyName == "Width")
 			{
-				double width = Width;
-				ImageFrame.WidthRequest = width * 0.8;
-				NoUseStack.WidthRequest = width * 0.3;
+				ImageFrame.WidthRequest = Width * 0.8;
+				NoUseStack.WidthRequest = Width * 0.3;
 			}
 		}
 		protected override async void OnAppearing()

@@ -25,21 +25,18 @@ namespace GARLALIO.Views.作品集頁
         {
             InitializeComponent();
             Showcase = showcasedata;
-            string videoSource = "http://files.example/HW/" + showcasedata.fileAddr;
-            Addr = videoSource;
+            Addr = "http://files.example/HW/" + showcasedata.fileAddr;
             ShowcaseJPG = Showcase;
             if (ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "png" || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "jpg"
                 || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "gif" || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "jpeg"
                 || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "JPG" || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "PNG"
                 || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "GIF" || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "JPEG")
             {
-                string image = "http://files.example/HW/" + ShowcaseJPG.fileAddr.Split('.')[0] + "_small.jpg";
-                VideoPicture.Source = image;
+                VideoPicture.Source = "http://files.example/HW/" + ShowcaseJPG.fileAddr.Split('.')[0] + "_small.jpg";
             }
             else
             {
-                string image = "http://files.example/HW/" + ShowcaseJPG.fileAddr.Split('.')[0] + ".jpg";
-                VideoPicture.Source = image;
+                VideoPicture.Source = "http://files.example/HW/" + ShowcaseJPG.fileAddr.Split('.')[0] + ".jpg";
             }
             BindingContext = ShowcaseJPG;
         }
@@ -60,7 +57,7 @@ namespace GARLALIO.Views.作品集頁
                     string result = await response.Content.ReadAsStringAsync();
                     ShowcaseData = JsonConvert.DeserializeObject<IEnumerable<showcaseData>>(result).ToList();
                     Device.BeginInvokeOnMainThread(() => {
-                        SchoolLabel.Text = ShowcaseData.ToList()[0].schoolName;
+                        SchoolLabel.Text = ShowcaseData[0].schoolName;
                         CommentCount.Text = ShowcaseJPG.showcaseCommentCount + " Comments";
                     });
                 }
@@ -121,13 +118,11 @@ namespace GARLALIO.Views.作品集頁
             base.OnPropertyChanged(propertyName);
             if (propertyName == "Width")
             {
-                var s = this.Width;
-                this.CountFlex.WidthRequest = s * 0.5;
+                this.CountFlex.WidthRequest = this.Width * 0.5;
             }
             if (propertyName == "Height")
             {
-                var s = this.Height;
-                this.ImageGrid.HeightRequest = s * 0.6;
+                this.ImageGrid.HeightRequest = this.Height * 0.6;
             }
         }
         async void ScorePage_Clicked(object sender, EventArgs e)
@@ -150,11 +145,11 @@ namespace GARLALIO.Views.作品集頁
                     {
                         if(Showcase.homeworkID == 1)
                         {
-                            return String.Concat("week", Showcase.weekID.ToString());
+                            return "week" + Showcase.weekID;
                         }
                         else
                         {
-                            return String.Concat("week", Showcase.weekID.ToString(), "-", Showcase.homeworkID.ToString());
+                            return "week" + Showcase.weekID + "-" + Showcase.homeworkID;
                         }
                     }
                     HttpResponseMessage responsecheck = await httpClient.GetAsync(string.Format("{0}/api/HasRubric?rubricProjectID={1}&rubricWeek={2}", webApi.Address, Showcase.projectID, week())).ConfigureAwait(false);

@@ -159,8 +159,7 @@ namespace GARLALIO.Views.作品集頁
             base.OnPropertyChanged(propertyName);
             if (propertyName == "Width")
             {
-                var width = Width;
-                NoUseStack.WidthRequest = width * 0.3;
+                NoUseStack.WidthRequest = Width * 0.3;
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
+using Rg.Plugins.Popup.Extensions;
 
 namespace GARLALIO.Views.個人排名
 {
@@ -19,7 +20,7 @@ namespace GARLALIO.Views.個人排名
 
         private async void CloseAccountDetail_Clicked(object sender, EventArgs e)
         {
-            await Rg.Plugins.Popup.Extensions.NavigationExtension.PopPopupAsync(this.Navigation);
+            await Navigation.PopPopupAsync();
         }
     }
 }

@@ -43,8 +43,7 @@ namespace GARLALIO.Views.搜尋頁
 
 			if(propertyName == nameof(Width))
 			{
-				var width = Width;
-				DetailStack.WidthRequest = width * 0.6;
+				DetailStack.WidthRequest = Width * 0.6;
 			}
 		}
 

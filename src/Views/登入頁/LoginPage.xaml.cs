@@ -33,9 +33,8 @@ namespace GARLALIO.Views.登入頁
 
             if (propertyName == "Width")
 			{
-                var width = this.Width;
-                this.IXVIBEXImage.WidthRequest = width * 0.7;
-                this.SDGsImage.WidthRequest = width * 0.7 * 0.4;             
+                this.IXVIBEXImage.WidthRequest = this.Width * 0.7;
+                this.SDGsImage.WidthRequest = this.Width * 0.7 * 0.4;             
             }
         }
         async void Forget_Clicked(object sender, System.EventArgs args)

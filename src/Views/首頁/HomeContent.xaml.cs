@@ -41,8 +41,7 @@ namespace GARLALIO.Views.首頁
             // container MUST have a defined width for this to work
             if (propertyName == nameof(Width))
             {
-                double width = Width;
-                WidthRequest = width * 0.8;
+                WidthRequest = Width * 0.8;
             }
         }
 

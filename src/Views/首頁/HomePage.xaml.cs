@@ -39,14 +39,12 @@ namespace GARLALIO.Views.首頁
             base.OnPropertyChanged(propertyName);
             if (propertyName == "Height")
             {
-                var height = this.Height;
-                PeoplePicture.HeightRequest = height * 0.4 * 0.4;
+                PeoplePicture.HeightRequest = this.Height * 0.4 * 0.4;
 
             }
             if (propertyName == "Width")
             {
-                var width = this.Width;
-                collection.WidthRequest = width * 0.8;
+                collection.WidthRequest = this.Width * 0.8;
 
             }
         }
