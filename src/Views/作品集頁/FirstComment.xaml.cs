@@ -82,8 +82,8 @@ namespace GARLALIO.Views.作品集頁
                     input.Text = null;
                     var httpResponseMessage = await httpClient.GetAsync($"{webApi.Address}/api/ReplyComment?username={username}&commentShowcaseID={Commentdata.commentShowcaseID}&commentType=2&commentContent={Uri.EscapeDataString(text ?? string.Empty)}&commentReplyID={Commentdata.orderID}&commentBelowID=0").ConfigureAwait(false);
                     httpResponseMessage.EnsureSuccessStatusCode();
-                    string isReplyComment = JsonConvert.DeserializeObject<string>(await httpResponseMessage.Content.ReadAsStringAsync());
-                    if (isReplyComment == "success")
+                    string result = JsonConvert.DeserializeObject<string>(await httpResponseMessage.Content.ReadAsStringAsync());
+                    if (result == "success")
                     {
                         var httpResponseMessage2 = await httpClient.GetAsync($"{webApi.Address}/api/MoreComment?ShowcaseID={Commentdata.commentShowcaseID}&orderID={Commentdata.orderID}").ConfigureAwait(false);
                         httpResponseMessage2.EnsureSuccessStatusCode();

@@ -67,9 +67,9 @@ namespace GARLALIO.Views.作品集頁
                     input.Text = null;
                     HttpResponseMessage response = await client.GetAsync($"{webApi.Address}/api/ReplyComment?username=" + username + "&commentShowcaseID=" + Commentdata.commentShowcaseID + "&commentType=" + 3 + "&commentContent=" + Uri.EscapeDataString(text ?? "") + "&commentReplyID=" + Commentdata.orderID + "&commentBelowID=" + Commentdata.commentReplyID).ConfigureAwait(false);
                     response.EnsureSuccessStatusCode();
-                    var isSuccess = await response.Content.ReadAsStringAsync();
-                    var value = JsonConvert.DeserializeObject<String>(isSuccess);
-                    if (value == "success")
+                    var resultJson = await response.Content.ReadAsStringAsync();
+                    var result = JsonConvert.DeserializeObject<String>(resultJson);
+                    if (result == "success")
                     {
                         HttpResponseMessage response2 = await client.GetAsync($"{webApi.Address}/api/MoreComment?ShowcaseID=" + Commentdata.commentShowcaseID + "&orderID=" + Commentdata.orderID).ConfigureAwait(false);
                         response2.EnsureSuccessStatusCode();

@@ -430,13 +430,13 @@ namespace GARLALIO.Views.作品集頁
             string fileAd;
             if (file.Split('.').LastOrDefault() == "png" || file.Split('.').LastOrDefault() == "jpg" || file.Split('.').LastOrDefault() == "gif" || file.Split('.').LastOrDefault() == "jpeg" || file.Split('.').LastOrDefault() == "JPG" || file.Split('.').LastOrDefault() == "PNG" || file.Split('.').LastOrDefault() == "GIF" || file.Split('.').LastOrDefault() == "JPEG")
             {
-                var file1 = file.Split('.');
-                fileAd = "http://content.example/SDGs/HW/" + file1[0] + "_small.jpg";
+                var parts = file.Split('.');
+                fileAd = "http://content.example/SDGs/HW/" + parts[0] + "_small.jpg";
             }
             else
             {
-                var file2 = file.Split('.');
-                fileAd = "http://content.example/SDGs/HW/" + file2[0] + ".jpg";
+                var parts = file.Split('.');
+                fileAd = "http://content.example/SDGs/HW/" + parts[0] + ".jpg";
             }
             return fileAd;
         }
