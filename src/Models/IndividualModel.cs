@@ -6,6 +6,7 @@ using GARLALIO.預存models;
 using System.Net.Http;
 using Newtonsoft.Json;
 using GARLALIO.Views.登入頁;
+using Xamarin.Forms;
 
 namespace GARLALIO.Models
 {
@@ -135,15 +136,15 @@ namespace GARLALIO.Models
             }
             catch (System.Net.Http.HttpRequestException httpEx)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (System.Threading.Tasks.TaskCanceledException taskEx)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception ex)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             if (Data != null)
             {
@@ -180,15 +181,15 @@ namespace GARLALIO.Models
             }
             catch (System.Net.Http.HttpRequestException httpEx)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (System.Threading.Tasks.TaskCanceledException taskEx)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception ex)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
         }
 
@@ -262,15 +263,15 @@ namespace GARLALIO.Models
             }
             catch (System.Net.Http.HttpRequestException httpEx)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (System.Threading.Tasks.TaskCanceledException taskEx)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception ex)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
         }
 
@@ -297,15 +298,15 @@ namespace GARLALIO.Models
             }
             catch (System.Net.Http.HttpRequestException httpEx)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (System.Threading.Tasks.TaskCanceledException taskEx)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception ex)
             {
-
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             SearchPop(Users);
         }
@@ -318,7 +319,7 @@ namespace GARLALIO.Models
 
             if (list.Count() == 0)
             {
-                arc.Add("There is no matching data for your query", () => SearchPeople(username), null);
+                arc.Add("There is no matching data for your query", null, null);
             }
             for (int i = 0; i < list.Count(); i++)
             {

@@ -40,6 +40,7 @@ namespace GARLALIO.Models
             }
             catch (Exception)
             {
+                Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             questions = data.Select((p, i) => new QuestionModel
             {

@@ -3,6 +3,7 @@ using GARLALIO.Views.登入頁;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
+using Xamarin.Forms;
 
 namespace GARLALIO.ViewModels
 {
@@ -56,9 +57,9 @@ namespace GARLALIO.ViewModels
                     TeamRanking = JsonConvert.DeserializeObject<IEnumerable<TeamModel>>(content).ToList();
                 }
             }
-            catch (System.Net.Http.HttpRequestException) { }
-            catch (System.Threading.Tasks.TaskCanceledException) { }
-            catch (System.Exception) { }
+            catch (System.Net.Http.HttpRequestException) { Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
+            catch (System.Threading.Tasks.TaskCanceledException) { Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
+            catch (System.Exception) { Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
 
             TeamRanking = (TeamRanking ?? new List<TeamModel>()).OrderByDescending(p => p.COCPoint).ToList(); //依總積分排序車隊
 
@@ -77,6 +78,7 @@ namespace GARLALIO.ViewModels
 
         public async void LoadData(int teamid, int projectid)
         {
+            DataOfTeam = null;
             try
             {
                 using (var httpClient = new System.Net.Http.HttpClient())
@@ -87,9 +89,9 @@ namespace GARLALIO.ViewModels
                     DataOfTeam = JsonConvert.DeserializeObject<GARLALIO.預存models.TeamRanking>(content);
                 }
             }
-            catch (System.Net.Http.HttpRequestException) { }
-            catch (System.Threading.Tasks.TaskCanceledException) { }
-            catch (System.Exception) { }
+            catch (System.Net.Http.HttpRequestException) { Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
+            catch (System.Threading.Tasks.TaskCanceledException) { Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
+            catch (System.Exception) { Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
 
             //確認后台有回傳
             var teamRanking = TeamRanking?.SingleOrDefault(p => p.teamID == teamid);

@@ -65,8 +65,10 @@ namespace GARLALIO.Tests
             using (var phone = Phone.LoggedIn())
             {
                 phone.FailApi();
-                Assert.StartsWith("== RankPage ==", phone.Do("go TRanking"));
+                phone.Do("go TRanking");
+                Assert.StartsWith("== RankPage ==", phone.Answer("OK"));
                 phone.Do("go IRanking");
+                phone.Answer("OK");
                 Assert.Contains("[2] Frequency | ", phone.Tap("Time"));
                 phone.Tap("(Month)");
                 Assert.Empty(phone.Screen.Errors);

@@ -57,8 +57,8 @@ namespace GARLALIO.Views.作品集頁
             else
             {
 
-                int AnsCount = _viewModel.data.First().rubricCount;
-                bool success = true;
+                int AnsCount = _viewModel.data.FirstOrDefault()?.rubricCount ?? 0;
+                bool success = AnsCount > 0;
                 for (int i = 0; i < AnsCount; i++)
                 {
                     if (answers[i] == 0)
