@@ -60,12 +60,15 @@ namespace GARLALIO.Views
             }
             catch (HttpRequestException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (TaskCanceledException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             if (TeamData == null)
                 return;
@@ -93,7 +96,7 @@ namespace GARLALIO.Views
         async void OnListViewItemSelected(object sender, SelectedItemChangedEventArgs args)
         {
             var ShowcaseData = args.SelectedItem as showcase;
-            var all = showcases.SingleOrDefault(p => p.showcaseid == ShowcaseData.showcaseid);
+            var all = showcases.SingleOrDefault(p => p.showcaseid == ShowcaseData?.showcaseid);
             if (ShowcaseData != null)
             {
                 await Navigation.PushAsync(new ShowcaseContent(all));
@@ -102,8 +105,7 @@ namespace GARLALIO.Views
 
         internal static string ToImageUrl(string file)
         {
-            var fl = file.Split('.');
-            return "http://homework.example/images/" + fl[0] + ".jpg";
+            return "http://homework.example/images/" + System.IO.Path.ChangeExtension(file, null) + ".jpg";
            
         }
     }

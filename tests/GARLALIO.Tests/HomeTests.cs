@@ -105,6 +105,7 @@ namespace GARLALIO.Tests
         {
             using (var phone = Phone.Start(remembered: "amy_chen", api: "http://127.0.0.1:9"))
             {
+                phone.Answer("OK");
                 Assert.StartsWith("== notification ==", phone.Tap("icon:F09C"));
                 Assert.Empty(phone.Screen.Errors);
             }

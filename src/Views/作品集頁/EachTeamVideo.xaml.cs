@@ -66,12 +66,15 @@ namespace GARLALIO.Views.作品集頁
 			}
 			catch (HttpRequestException)
 			{
+				Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
 			}
 			catch (TaskCanceledException)
 			{
+				Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
 			}
 			catch (Exception)
 			{
+				Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
 			}
 			int totalView = 0;
 			int totalStarScore = 0;
@@ -132,11 +135,9 @@ namespace GARLALIO.Views.作品集頁
 		{
 			if (file.Split('.').LastOrDefault() == "png" || file.Split('.').LastOrDefault() == "jpg" || file.Split('.').LastOrDefault() == "gif" || file.Split('.').LastOrDefault() == "jpeg" || file.Split('.').LastOrDefault() == "JPG" || file.Split('.').LastOrDefault() == "PNG" || file.Split('.').LastOrDefault() == "GIF" || file.Split('.').LastOrDefault() == "JPEG")
 			{
-				string[] parts = file.Split('.');
-				return "http://media.example/hw/" + parts[0] + "_small.jpg";
+				return "http://media.example/hw/" + System.IO.Path.ChangeExtension(file, null) + "_small.jpg";
 			}
-			string[] parts2 = file.Split('.');
-			return "http://media.example/hw/" + parts2[0] + ".jpg";
+			return "http://media.example/hw/" + System.IO.Path.ChangeExtension(file, null) + ".jpg";
 		}
 	}
 }

@@ -91,13 +91,14 @@ namespace GARLALIO.Views.作品集頁
                         ReplyComments = JsonConvert.DeserializeObject<IEnumerable<Comments>>(showcasecomment).ToList();
 
                         //推播給指定貼文的留言者
-                        var noticeResponse = await httpClient.GetAsync($"{webApi.Address}/api/Notice_insert?type=3&sender={fullname}&receiver={Commentdata.username}&showcaseid={Showcases.showcaseid}&projectid={Showcases.projectID}").ConfigureAwait(false);
+                        var noticeResponse = await httpClient.GetAsync($"{webApi.Address}/api/Notice_insert?type=3&sender={Uri.EscapeDataString(fullname ?? string.Empty)}&receiver={Uri.EscapeDataString(Commentdata.username ?? string.Empty)}&showcaseid={Showcases.showcaseid}&projectid={Showcases.projectID}").ConfigureAwait(false);
                         noticeResponse.EnsureSuccessStatusCode();
                     }
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         CommentsList.ItemsSource = ReplyComments;
-                        CommentsList.ScrollTo(ReplyComments[0], position: ScrollToPosition.Start, animated: true);
+                        if (ReplyComments != null && ReplyComments.Count > 0)
+                            CommentsList.ScrollTo(ReplyComments[0], position: ScrollToPosition.Start, animated: true);
                     });
                 }
             }

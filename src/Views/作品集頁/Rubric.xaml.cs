@@ -133,7 +133,7 @@ namespace GARLALIO.Views.作品集頁
                 }
                 var answer = _viewModel.Question.Answers.SingleOrDefault(p => p.Id == checkbox.ClassId);
                 //紀錄答案，放答案list裡
-                answers[_viewModel.Question.Id - 1] = int.Parse(answer.Id);
+                answers[_viewModel.Question.Id - 1] = checkbox.IsChecked ? int.Parse(answer.Id) : 0;
                 //加事件
                 GetCheckboxes.ForEach(p => p.CheckedChanged += CheckBox_CheckedChanged);
             }

@@ -75,15 +75,16 @@ namespace GARLALIO.Views.作品集頁
                         response2.EnsureSuccessStatusCode();
                         var jsonString = await response2.Content.ReadAsStringAsync();
                         ReplyComments = JsonConvert.DeserializeObject<IEnumerable<Comments>>(jsonString).ToList();
-                        HttpResponseMessage response3 = await client.GetAsync($"{webApi.Address}/api/Notice_insert?type=3&sender=" + fullname + "&receiver=" +
-                        Commentdata.username + "&showcaseid=" + Showcases.showcaseid + "&projectid=" + Showcases.projectID
+                        HttpResponseMessage response3 = await client.GetAsync($"{webApi.Address}/api/Notice_insert?type=3&sender=" + Uri.EscapeDataString(fullname ?? "") + "&receiver=" +
+                        Uri.EscapeDataString(Commentdata.username ?? "") + "&showcaseid=" + Showcases.showcaseid + "&projectid=" + Showcases.projectID
                     ).ConfigureAwait(false);
                         response3.EnsureSuccessStatusCode();
                     }
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         CommentsList.ItemsSource = ReplyComments;
-                        CommentsList.ScrollTo(ReplyComments[0], ScrollToPosition.Start, true);
+                        if (ReplyComments != null && ReplyComments.Count > 0)
+                            CommentsList.ScrollTo(ReplyComments[0], ScrollToPosition.Start, true);
                     });
                 }
             }

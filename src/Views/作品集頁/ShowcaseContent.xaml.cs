@@ -32,11 +32,11 @@ namespace GARLALIO.Views.作品集頁
                 || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "JPG" || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "PNG"
                 || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "GIF" || ShowcaseJPG.fileAddr.Split('.').LastOrDefault() == "JPEG")
             {
-                VideoPicture.Source = "http://files.example/HW/" + ShowcaseJPG.fileAddr.Split('.')[0] + "_small.jpg";
+                VideoPicture.Source = "http://files.example/HW/" + System.IO.Path.ChangeExtension(ShowcaseJPG.fileAddr, null) + "_small.jpg";
             }
             else
             {
-                VideoPicture.Source = "http://files.example/HW/" + ShowcaseJPG.fileAddr.Split('.')[0] + ".jpg";
+                VideoPicture.Source = "http://files.example/HW/" + System.IO.Path.ChangeExtension(ShowcaseJPG.fileAddr, null) + ".jpg";
             }
             BindingContext = ShowcaseJPG;
         }
@@ -203,12 +203,15 @@ namespace GARLALIO.Views.作品集頁
             }
             catch (HttpRequestException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (TaskCanceledException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -252,7 +255,7 @@ namespace GARLALIO.Views.作品集頁
                         response.EnsureSuccessStatusCode();
                         string result = await response.Content.ReadAsStringAsync();
                         comment = JsonConvert.DeserializeObject<IEnumerable<Comments>>(result).ToList();
-                        HttpResponseMessage responseNotice = await httpClient.GetAsync(string.Format("{0}/api/Notice_insert?type=2&sender={1}&receiver={2}&showcaseid={3}&projectid={4}", webApi.Address, fullname, Showcase.teamID, Showcase.showcaseid, Showcase.projectID)).ConfigureAwait(false);
+                        HttpResponseMessage responseNotice = await httpClient.GetAsync(string.Format("{0}/api/Notice_insert?type=2&sender={1}&receiver={2}&showcaseid={3}&projectid={4}", webApi.Address, Uri.EscapeDataString(fullname ?? ""), Showcase.teamID, Showcase.showcaseid, Showcase.projectID)).ConfigureAwait(false);
                         responseNotice.EnsureSuccessStatusCode();
                     }
                     Device.BeginInvokeOnMainThread(() =>

@@ -29,7 +29,7 @@ namespace GARLALIO.Views.作品集頁
             {
                 using (var httpClient = new System.Net.Http.HttpClient())
                 {
-                    var response = await httpClient.GetAsync(string.Format("{0}/api/WorkPage?projectID={1}", webApi.Address, CourseId)).ConfigureAwait(false);
+                    var response = await httpClient.GetAsync(string.Format("{0}/api/WorkPage?projectID={1}", webApi.Address, CourseId));
 
                     response.EnsureSuccessStatusCode();
                     var json = await response.Content.ReadAsStringAsync();
@@ -71,13 +71,15 @@ namespace GARLALIO.Views.作品集頁
             }
             catch (System.Net.Http.HttpRequestException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (System.Threading.Tasks.TaskCanceledException)
             {
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
             catch (Exception)
             {
-
+                Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
             }
         }
         public string stackid { get; set; }
@@ -222,13 +224,15 @@ namespace GARLALIO.Views.作品集頁
                 }
                 catch (System.Net.Http.HttpRequestException)
                 {
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
                 catch (System.Threading.Tasks.TaskCanceledException)
                 {
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
                 catch (Exception)
                 {
-
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
                 if (option.IsVisible)
                 {
@@ -430,13 +434,11 @@ namespace GARLALIO.Views.作品集頁
             string fileAd;
             if (file.Split('.').LastOrDefault() == "png" || file.Split('.').LastOrDefault() == "jpg" || file.Split('.').LastOrDefault() == "gif" || file.Split('.').LastOrDefault() == "jpeg" || file.Split('.').LastOrDefault() == "JPG" || file.Split('.').LastOrDefault() == "PNG" || file.Split('.').LastOrDefault() == "GIF" || file.Split('.').LastOrDefault() == "JPEG")
             {
-                var parts = file.Split('.');
-                fileAd = "http://content.example/SDGs/HW/" + parts[0] + "_small.jpg";
+                fileAd = "http://content.example/SDGs/HW/" + System.IO.Path.ChangeExtension(file, null) + "_small.jpg";
             }
             else
             {
-                var parts = file.Split('.');
-                fileAd = "http://content.example/SDGs/HW/" + parts[0] + ".jpg";
+                fileAd = "http://content.example/SDGs/HW/" + System.IO.Path.ChangeExtension(file, null) + ".jpg";
             }
             return fileAd;
         }

@@ -83,14 +83,15 @@ namespace GARLALIO.Views.搜尋頁
                 }
                 catch (HttpRequestException)
                 {
-
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
                 catch (TaskCanceledException)
                 {
-
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
                 catch (Exception)
                 {
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
             }
         }

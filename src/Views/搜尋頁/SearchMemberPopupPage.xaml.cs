@@ -32,9 +32,9 @@ namespace GARLALIO.Views.搜尋頁
 					userDetail.fullname = userDetail.firstname + " " + userDetail.lastname;
 				}
 			}
-			catch (HttpRequestException) { }
-			catch (TaskCanceledException) { }
-			catch (Exception) { }
+			catch (HttpRequestException) { Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
+			catch (TaskCanceledException) { Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
+			catch (Exception) { Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK")); }
 			BindingContext = this;
 		}
 		protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)

@@ -71,6 +71,8 @@ namespace GARLALIO.Views.設定頁
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            if (ClassicPictures.Count != 0)
+                return;
 
             #region 頭像加入
             for (int i = 1; i < 9; i++)
@@ -125,15 +127,15 @@ namespace GARLALIO.Views.設定頁
                 }
                 catch (HttpRequestException)
                 {
-
+                    await Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK");
                 }
                 catch (TaskCanceledException)
                 {
-
+                    await Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK");
                 }
                 catch (Exception)
                 {
-
+                    await Application.Current.MainPage.DisplayAlert("Alert", "Unable to connect to the network", "OK");
                 }
             });
             await Navigation.PopModalAsync();

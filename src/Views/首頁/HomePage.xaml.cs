@@ -73,7 +73,7 @@ namespace GARLALIO.Views.首頁
                         int? projectid = userDetail.projectID == null ? 0 : userDetail.projectID;
 
                         //取得公告資料
-                        var response1 = await httpClient.GetAsync(String.Format("{0}/api/Notice?username={1}&fullname={2}&projectid={3}&teamid={4}", webApi.Address, userDetail.username , userDetail.fullname, projectid, userDetail.Teamid));
+                        var response1 = await httpClient.GetAsync(String.Format("{0}/api/Notice?username={1}&fullname={2}&projectid={3}&teamid={4}", webApi.Address, userDetail.username , Uri.EscapeDataString(userDetail.fullname), projectid, userDetail.Teamid));
                         response1.EnsureSuccessStatusCode();
                         var response1Data = await response1.Content.ReadAsStringAsync();
                         var data1 = JsonConvert.DeserializeObject<IEnumerable<Notification>>(response1Data);
@@ -83,15 +83,15 @@ namespace GARLALIO.Views.首頁
                 #region Exception
                 catch (System.Net.Http.HttpRequestException)
                 {
-                    
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
                 catch (TaskCanceledException)
                 {
-                    
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
                 catch (Exception)
                 {
-                    
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Alert", "Unable to connect to the network", "OK"));
                 }
                 #endregion
 
@@ -122,10 +122,8 @@ namespace GARLALIO.Views.首頁
                     if (userDetail != null && userDetail.projectID != null)
                     {
                         location = (userDetail.projectID.Value - 1) % 4;
-                        collection.SizeChanged += (sender, e) =>
-                        {
-                            collection.ScrollTo(location, position: ScrollToPosition.Center, animate: true);
-                        };
+                        collection.SizeChanged -= Collection_SizeChanged;
+                        collection.SizeChanged += Collection_SizeChanged;
 
                     }
                     BindingContext = this;
@@ -145,6 +143,10 @@ namespace GARLALIO.Views.首頁
                     DisplayAlert("Alert", "Unable to connect to the network", "OK");
                 });
             }
+        }
+        void Collection_SizeChanged(object sender, EventArgs e)
+        {
+            collection.ScrollTo(location, position: ScrollToPosition.Center, animate: true);
         }
         void Button_Clicked(System.Object sender, System.EventArgs e)
         {
